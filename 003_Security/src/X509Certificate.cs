@@ -62,7 +62,7 @@ namespace Security
             CSerialization.DeserializeBinary(s, out o);
             T_CertStruct certInfo = (T_CertStruct)o;
             X509Certificate2 cert = Create(certInfo.RawData);
-            cert.FriendlyName = certInfo.FriendlyName;
+            SetFriendlyName(cert, certInfo.FriendlyName);
             return cert;
         }
 
@@ -265,7 +265,7 @@ namespace Security
                 cert = new X509Certificate2(certBuf);
                 if (certInfo.FriendlyName != null)
                 {
-                    cert.FriendlyName = certInfo.FriendlyName;
+                    SetFriendlyName(cert, certInfo.FriendlyName);
                 }
                 
                 return cert;
@@ -304,10 +304,24 @@ namespace Security
                 cert = new X509Certificate2(certBuf);
                 if (certInfo.FriendlyName != null)
                 {
-                    cert.FriendlyName = certInfo.FriendlyName;
+                    SetFriendlyName(cert, certInfo.FriendlyName);
                 }
               
                 return cert;
+            }
+        }
+
+        /// <summary>
+        /// 设置证书的友好名称；Mono在Unix上不能设置友好名称，此时不设置
+        /// </summary>
+        private static void SetFriendlyName(X509Certificate2 cert, string friendlyName)
+        {
+            try
+            {
+                cert.FriendlyName = friendlyName;
+            }
+            catch (PlatformNotSupportedException)
+            {
             }
         }
 
