@@ -53,7 +53,7 @@ namespace SecUser.Cert.BLL
             {
                 // Every setter does an upsert inside one transaction: it reads the row through the
                 // transaction, then inserts or updates it. Any failure rolls back and is rethrown
-                // as CertException with SystemException, keeping the message and stack trace text.
+                // as CertException with SetGloCfgFail, keeping the message and stack trace text.
                 TransactionManager transaction = DataRepository.Provider.CreateTransaction();
                 transaction.BeginTransaction();
                 try
@@ -78,7 +78,7 @@ namespace SecUser.Cert.BLL
                 catch (Exception ex)
                 {
                     transaction.Rollback();
-                    throw new CertException(T_CertErrorCode.SystemException, ex.Message, ex.StackTrace);
+                    throw new CertException(T_CertErrorCode.SetGloCfgFail, ex.Message, ex.StackTrace);
                 }
             }
         }
@@ -132,7 +132,7 @@ namespace SecUser.Cert.BLL
                 catch (Exception ex)
                 {
                     transaction.Rollback();
-                    throw new CertException(T_CertErrorCode.SystemException, ex.Message, ex.StackTrace);
+                    throw new CertException(T_CertErrorCode.SetGloCfgFail, ex.Message, ex.StackTrace);
                 }
             }
         }
@@ -186,7 +186,7 @@ namespace SecUser.Cert.BLL
                 catch (Exception ex)
                 {
                     transaction.Rollback();
-                    throw new CertException(T_CertErrorCode.SystemException, ex.Message, ex.StackTrace);
+                    throw new CertException(T_CertErrorCode.SetGloCfgFail, ex.Message, ex.StackTrace);
                 }
             }
         }
@@ -240,7 +240,7 @@ namespace SecUser.Cert.BLL
                 catch (Exception ex)
                 {
                     transaction.Rollback();
-                    throw new CertException(T_CertErrorCode.SystemException, ex.Message, ex.StackTrace);
+                    throw new CertException(T_CertErrorCode.SetGloCfgFail, ex.Message, ex.StackTrace);
                 }
             }
         }
@@ -294,7 +294,7 @@ namespace SecUser.Cert.BLL
                 catch (Exception ex)
                 {
                     transaction.Rollback();
-                    throw new CertException(T_CertErrorCode.SystemException, ex.Message, ex.StackTrace);
+                    throw new CertException(T_CertErrorCode.SetGloCfgFail, ex.Message, ex.StackTrace);
                 }
             }
         }
@@ -375,7 +375,7 @@ namespace SecUser.Cert.BLL
                 catch (Exception ex)
                 {
                     transaction.Rollback();
-                    throw new CertException(T_CertErrorCode.SystemException, ex.Message, ex.StackTrace);
+                    throw new CertException(T_CertErrorCode.SetGloCfgFail, ex.Message, ex.StackTrace);
                 }
             }
         }
@@ -441,7 +441,7 @@ namespace SecUser.Cert.BLL
                 catch (Exception ex)
                 {
                     transaction.Rollback();
-                    throw new CertException(T_CertErrorCode.SystemException, ex.Message, ex.StackTrace);
+                    throw new CertException(T_CertErrorCode.SetGloCfgFail, ex.Message, ex.StackTrace);
                 }
             }
         }
@@ -495,7 +495,7 @@ namespace SecUser.Cert.BLL
                 catch (Exception ex)
                 {
                     transaction.Rollback();
-                    throw new CertException(T_CertErrorCode.SystemException, ex.Message, ex.StackTrace);
+                    throw new CertException(T_CertErrorCode.SetGloCfgFail, ex.Message, ex.StackTrace);
                 }
             }
         }

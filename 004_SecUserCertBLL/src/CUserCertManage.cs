@@ -77,7 +77,7 @@ namespace SecUser.Cert.BLL
             T_UserType userType;
             if (isAdmin)
             {
-                userType = T_UserType.Administration;
+                userType = T_UserType.Admin;
             }
             else
             {
@@ -104,7 +104,7 @@ namespace SecUser.Cert.BLL
                 if ((int)ds.Tables[0].Rows[0]["cnt"] >= user.CertCount)
                 {
                     // 用户证书额度已满
-                    throw new CertException(T_CertErrorCode.CertCountFullError);
+                    throw new CertException(T_CertErrorCode.NoApplicableCert);
                 }
 
                 int result = CreateUserCert(tm, user.UserId, applyInfo);
@@ -149,39 +149,39 @@ namespace SecUser.Cert.BLL
             if (items.Count == 0)
             {
                 // 找不到用户的数字证书
-                throw new CertException(T_CertErrorCode.CertNotExsitError);
+                throw new CertException(T_CertErrorCode.CertNotExists);
             }
 
             V_UserCert vCert = items[0];
 
             if (getCert.Identifier != null && getCert.Identifier != vCert.Identifier)
             {
-                throw new CertException(T_CertErrorCode.MustNeedIdentifererror);
+                throw new CertException(T_CertErrorCode.MustNeedIdentifer);
             }
 
             int state = vCert.CertState;
             T_GetCertAck result = new T_GetCertAck();
             switch (state)
             {
-                case (int)T_CertState.Audit:
+                case (int)T_CertState.Applying:
                     // 数字证书还没有审核
-                    throw new CertException(T_CertErrorCode.CertNotExsitError);
-                case (int)T_CertState.Deny:
+                    throw new CertException(T_CertErrorCode.CertNotExists);
+                case (int)T_CertState.Refused:
                     // 数字证书未通过审核
-                    throw new CertException(T_CertErrorCode.CertDenyError);
-                case (int)T_CertState.Logout:
+                    throw new CertException(T_CertErrorCode.CertRefused);
+                case (int)T_CertState.Idle:
                     // 数字证书已经注销
-                    throw new CertException(T_CertErrorCode.CertLogoutError);
-                case (int)T_CertState.Normal:
-                case (int)T_CertState.HasNoException:
+                    throw new CertException(T_CertErrorCode.CertNotExists);
+                case (int)T_CertState.Audited:
+                case (int)T_CertState.Released:
                     // 获取下发证书
                     result.CertData = vCert.CertData;
                     break;
                 default:
-                    throw new CertException(T_CertErrorCode.InvalidCertState, string.Format("State={0}", state));
+                    throw new CertException(T_CertErrorCode.UnKnowCertState, string.Format("State={0}", state));
             }
 
-            if (state == (int)T_CertState.Normal)
+            if (state == (int)T_CertState.Audited)
             {
                 // 更改用户的证书状态,的无异常状态
                 TransactionManager tm = DataRepository.Provider.CreateTransaction();
@@ -192,7 +192,7 @@ namespace SecUser.Cert.BLL
                         DataRepository.Provider.R_UserCertProvider.GetByCertId(tm, certId);
                     if (entity != null)
                     {
-                        entity.CertState = (int)T_CertState.HasNoException;
+                        entity.CertState = (int)T_CertState.Released;
                         DataRepository.Provider.R_UserCertProvider.Update(tm, entity);
                     }
                     tm.Commit();
@@ -200,7 +200,7 @@ namespace SecUser.Cert.BLL
                 catch (Exception err)
                 {
                     tm.Rollback();
-                    throw new CertException(T_CertErrorCode.DBAccessErr, err.Message, err.StackTrace);
+                    throw new CertException(T_CertErrorCode.UpdateCertStateFail, err.Message, err.StackTrace);
                 }
             }
 
@@ -228,7 +228,7 @@ namespace SecUser.Cert.BLL
             if (items.Count == 0)
             {
                 // 用户未知
-                throw new CertException(T_CertErrorCode.AuthenticateError);
+                throw new CertException(T_CertErrorCode.UserNotExists);
             }
 
             condition =
@@ -241,18 +241,18 @@ namespace SecUser.Cert.BLL
             if (items.Count == 0)
             {
                 // 找不到用户的数字证书
-                throw new CertException(T_CertErrorCode.CertNotExsitError);
+                throw new CertException(T_CertErrorCode.CertNotExists);
             }
 
             V_UserCert vCert = items[0];
-            IsAdmin = vCert.UserType == (int)T_UserType.Administration;
+            IsAdmin = vCert.UserType == (int)T_UserType.Admin;
             try
             {
                 certState = (T_CertState)vCert.CertState;
             }
             catch
             {
-                throw new CertException(T_CertErrorCode.InvalidCertState, string.Format("State={0}", vCert.CertState));
+                throw new CertException(T_CertErrorCode.UnKnowCertState, string.Format("State={0}", vCert.CertState));
             }
             indentifier = vCert.Identifier;
             try
@@ -261,7 +261,7 @@ namespace SecUser.Cert.BLL
             }
             catch
             {
-                throw new CertException(T_CertErrorCode.InvalidPrivateKey);
+                throw new CertException(T_CertErrorCode.InvalidRSAPKey);
             }
         }
 
@@ -305,7 +305,7 @@ namespace SecUser.Cert.BLL
                     DataRepository.V_UserCertProvider.GetPaged(tm , condition, "", 0, 1, out count);
                 if (items.Count <= 0)
                 {
-                    throw new CertException(T_CertErrorCode.AuthenticateError);
+                    throw new CertException(T_CertErrorCode.UserNotExists);
                 }
 
                 V_UserCert vCert = items[0];
@@ -316,7 +316,7 @@ namespace SecUser.Cert.BLL
                     vCert.UserId,
                     update.LogonInfo.CertId));
 
-                isAdmin = (vCert.UserType == (int)T_UserType.Administration);
+                isAdmin = (vCert.UserType == (int)T_UserType.Admin);
 
                 // 申请新证书
                 T_Apply apply = new T_Apply();
@@ -356,7 +356,7 @@ namespace SecUser.Cert.BLL
             if(null == user)
             {
                 //没有该证书用户
-                throw new CertException(T_CertErrorCode.AuthenticateError, string.Format("UserName={0} type={1}", userName, userType));
+                throw new CertException(T_CertErrorCode.UserNotExists, string.Format("UserName={0} type={1}", userName, userType));
             }
 
             return user.UserId;
@@ -377,7 +377,7 @@ namespace SecUser.Cert.BLL
             if (user == null)
             {
                 // 找不到用户
-                throw new CertException(T_CertErrorCode.AuthenticateError);
+                throw new CertException(T_CertErrorCode.UserNotExists);
             }
             user.CertCount = count;
             DataRepository.R_UserProvider.Update(user);
@@ -415,7 +415,7 @@ namespace SecUser.Cert.BLL
             try
             {
                 R_User user = DataRepository.R_UserProvider.GetByUserId(tm, userId);
-                if (user.UserType == (int)T_UserType.Administration)
+                if (user.UserType == (int)T_UserType.Admin)
                 {
                     // 管理员用户不设置此项
                     tm.Rollback();
@@ -441,7 +441,7 @@ namespace SecUser.Cert.BLL
             catch (Exception err)
             {
                 tm.Rollback();
-                throw new CertException(T_CertErrorCode.SetCfgError, err.Message, err.StackTrace);
+                throw new CertException(T_CertErrorCode.SetUserCfgFail, err.Message, err.StackTrace);
             }
         }
 
@@ -454,7 +454,7 @@ namespace SecUser.Cert.BLL
         {
             Debug.Assert(GlobalCfg != null);
             R_User user = DataRepository.R_UserProvider.GetByUserId(tm, userId);
-            if (user.UserType == (int)T_UserType.Administration)
+            if (user.UserType == (int)T_UserType.Admin)
             {
                 // 管理员用户始终返回需要审计
                 return true;
@@ -484,7 +484,7 @@ namespace SecUser.Cert.BLL
         {
             Debug.Assert(GlobalCfg != null);
             R_User user = DataRepository.R_UserProvider.GetByUserId(userId);
-            if (user.UserType == (int)T_UserType.Administration)
+            if (user.UserType == (int)T_UserType.Admin)
             {
                 // 管理员用户始终返回需要审计
                 return true;
@@ -535,7 +535,7 @@ namespace SecUser.Cert.BLL
             catch (Exception err)
             {
                 tm.Rollback();
-                throw new CertException(T_CertErrorCode.SetCfgError, err.Message, err.StackTrace);
+                throw new CertException(T_CertErrorCode.SetUserCfgFail, err.Message, err.StackTrace);
             }
         }
 
@@ -617,7 +617,7 @@ namespace SecUser.Cert.BLL
             catch (Exception err)
             {
                 tm.Rollback();
-                throw new CertException(T_CertErrorCode.SetCfgError, err.Message, err.StackTrace);
+                throw new CertException(T_CertErrorCode.SetUserCfgFail, err.Message, err.StackTrace);
             }
         }
 
@@ -678,7 +678,7 @@ namespace SecUser.Cert.BLL
             catch (Exception err)
             {
                 tm.Rollback();
-                throw new CertException(T_CertErrorCode.SetCfgError, err.Message, err.StackTrace);
+                throw new CertException(T_CertErrorCode.SetUserCfgFail, err.Message, err.StackTrace);
             }
         }
 
@@ -748,7 +748,7 @@ namespace SecUser.Cert.BLL
             if (user == null)
             {
                 // 找不到用户
-                throw new CertException(T_CertErrorCode.AuthenticateError);
+                throw new CertException(T_CertErrorCode.UserNotExists);
             }
 
             T_UserInfo result = new T_UserInfo();
@@ -889,7 +889,7 @@ namespace SecUser.Cert.BLL
             R_UserCert item = DataRepository.Provider.R_UserCertProvider.GetByCertId(certId);
             if(item == null)
             {
-                throw new CertException(T_CertErrorCode.ErrInvalidCertId, 
+                throw new CertException(T_CertErrorCode.InvalidCertId, 
                     string.Format("InvalidCertId={0}", certId.ToString()));
             }
 
@@ -927,7 +927,7 @@ namespace SecUser.Cert.BLL
             catch (Exception err)
             {
                 tm.Rollback();
-                throw new CertException(T_CertErrorCode.Others, err.Message, err.StackTrace);
+                throw new CertException(T_CertErrorCode.Unknow, err.Message, err.StackTrace);
             }
         }
 
@@ -948,7 +948,7 @@ namespace SecUser.Cert.BLL
             catch (Exception err)
             {
                 tm.Rollback();
-                throw new CertException(T_CertErrorCode.Others, err.Message, err.StackTrace);
+                throw new CertException(T_CertErrorCode.Unknow, err.Message, err.StackTrace);
             }
         }
 
@@ -969,7 +969,7 @@ namespace SecUser.Cert.BLL
                 if (entity == null)
                 {
                     // 找不到用户的数字证书
-                    throw new CertException(T_CertErrorCode.ErrInvalidCertId,
+                    throw new CertException(T_CertErrorCode.InvalidCertId,
                         string.Format("InvalidCertId={0}", certId));
                 }
                 entity.CertState = (int)state;
@@ -984,7 +984,7 @@ namespace SecUser.Cert.BLL
             catch (Exception err)
             {
                 tm.Rollback();
-                throw new CertException(T_CertErrorCode.Others, err.Message, err.StackTrace);
+                throw new CertException(T_CertErrorCode.Unknow, err.Message, err.StackTrace);
             }
         }
 
@@ -1011,7 +1011,7 @@ namespace SecUser.Cert.BLL
                 // 用户是否必须携带身份证
                 if (GetMustNeedIdentifer(tm, userId))
                 {
-                    throw new CertException(T_CertErrorCode.MustNeedIdentifererror);
+                    throw new CertException(T_CertErrorCode.MustNeedIdentifer);
                 }
             }
 
@@ -1019,27 +1019,27 @@ namespace SecUser.Cert.BLL
             if (apply.IsAdmin)
             {
                 DataSet ds = DataRepository.Provider.ExecuteDataSet(tm, CommandType.Text, string.Format(
-                    "select count(*) as cnt from R_User where UserType = {0}", (int)T_UserType.Administration));
+                    "select count(*) as cnt from R_User where UserType = {0}", (int)T_UserType.Admin));
                 if ((int)ds.Tables[0].Rows[0]["cnt"] > 1)
                 {
                     // 不是第一个管理员用户, 要审计
-                    cert.CertState = (int)T_CertState.Audit;
+                    cert.CertState = (int)T_CertState.Applying;
                 }
                 else
                 {
                     // 第一个管理员用户
-                    cert.CertState = (int)T_CertState.Normal;
+                    cert.CertState = (int)T_CertState.Audited;
                 }
             }
             else
             {
                 if (GetArtificialAudit(tm, userId))
                 {
-                    cert.CertState = (int)T_CertState.Audit;
+                    cert.CertState = (int)T_CertState.Applying;
                 }
                 else
                 {
-                    cert.CertState = (int)T_CertState.Normal;
+                    cert.CertState = (int)T_CertState.Audited;
                 }
             }
             DataRepository.R_UserCertProvider.Insert(tm, cert);

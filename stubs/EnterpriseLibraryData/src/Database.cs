@@ -3,8 +3,8 @@
 // members the project calls, in the data block's shapes, and run each command on SQLite through
 // Mono.Data.Sqlite; the connection string names the SQLite file ("Data Source=secuser.db").
 // The T-SQL that the project sends is run as it is, after these rewrites into SQLite's dialect:
-//   a "GO" line ends a statement; "dbo." goes; "int IDENTITY(1,1)" becomes INTEGER (so an identity
-//   primary key numbers its rows itself); "(max)" goes; "select top N ..." becomes
+//   a "GO" line ends a statement; "dbo." goes; "int IDENTITY(1,1) ... PRIMARY KEY" becomes
+//   "INTEGER ... PRIMARY KEY AUTOINCREMENT" (numbers never used again, as an identity); "(max)" goes; "select top N ..." becomes
 //   "select ... limit N"; "OFFSET a ROWS FETCH NEXT b ROWS ONLY" becomes "LIMIT b OFFSET a";
 //   "delete Table" becomes "delete from Table"; "SET @p = SCOPE_IDENTITY()" sets the output
 //   parameter @p to the identity of the row just inserted.
@@ -221,7 +221,7 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
             RegexOptions options = RegexOptions.IgnoreCase | RegexOptions.Multiline;
             sql = Regex.Replace(sql, @"^\s*GO\s*$", ";", options);
             sql = Regex.Replace(sql, @"(\[dbo\]|\bdbo)\.", "", options);
-            sql = Regex.Replace(sql, @"\bint\s+IDENTITY\s*\(\s*\d+\s*,\s*\d+\s*\)", "INTEGER", options);
+            sql = Regex.Replace(sql, @"\bint\s+IDENTITY\s*\(\s*\d+\s*,\s*\d+\s*\)(.*?)\bPRIMARY\s+KEY\b", "INTEGER$1PRIMARY KEY AUTOINCREMENT", options);
             sql = Regex.Replace(sql, @"\(\s*max\s*\)", "", options);
             sql = Regex.Replace(sql, @"\bdelete\s+(?!from\b)", "delete from ", options);
             sql = Regex.Replace(sql, @"\bOFFSET\s+(\d+)\s+ROWS\s+FETCH\s+NEXT\s+(\d+)\s+ROWS\s+ONLY\b", "LIMIT $2 OFFSET $1", options);

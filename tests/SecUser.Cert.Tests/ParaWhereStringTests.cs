@@ -1,0 +1,28 @@
+using System;
+using System.Collections.Generic;
+using System.Data.SqlClient;
+using SecUser.Cert.BLL;
+using Xunit;
+
+public class ParaWhereStringTests
+{
+    static string Where(string condition, params SqlParameter[] parameters)
+    {
+        return new ParaWhereString().GetWhereString(condition, new List<SqlParameter>(parameters));
+    }
+
+    [Fact]
+    public void ParametersBecomeQuotedLiteralsOutsideStrings()
+    {
+        Assert.Equal("UserName = 'O''Brien' and Note = 'a@b' and CertId = 5",
+            Where("UserName = @name and Note = 'a@b' and CertId = @CertId",
+                new SqlParameter("Name", "O'Brien"), new SqlParameter("CertId", (object)5)));
+    }
+
+    [Fact]
+    public void NullValuesBecomeNullAndUnknownParametersThrow()
+    {
+        Assert.Equal("Identifier is NULL", Where("Identifier is @Id", new SqlParameter("Id", DBNull.Value)));
+        Assert.Throws<ParaWhereStringException>(() => Where("UserName = @Name", new SqlParameter("Other", "x")));
+    }
+}
