@@ -30,8 +30,8 @@ namespace SecUser.Cert.DAL.Data.SqlClient
 			_r_UserProvider = new SqlR_UserProviderBase(connectionString, useStoredProcedure, providerInvariantName);
 			_r_UserCertProvider = new SqlR_UserCertProviderBase(connectionString, useStoredProcedure, providerInvariantName);
 			_r_UserCfgProvider = new SqlR_UserCfgProviderBase(connectionString, useStoredProcedure, providerInvariantName);
-			_r_GlobalCfgProvider = new SqlR_GlobalCfgProviderBase(connectionString, useStoredProcedure, providerInvariantName);
-			_v_UserCertProvider = new SqlV_UserCertProviderBase(connectionString, useStoredProcedure, providerInvariantName);
+			_r_GlobalCfgProvider = new SqlR_GlobalCfgProviderBase(connectionString, useStoredProcedure);
+			_v_UserCertProvider = new SqlV_UserCertProviderBase(connectionString);
 		}
 
 		public override R_UserProviderBase R_UserProvider { get { return _r_UserProvider; } }

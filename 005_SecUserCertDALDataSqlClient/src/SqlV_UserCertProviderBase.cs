@@ -20,40 +20,12 @@ namespace SecUser.Cert.DAL.Data.SqlClient
 	public class SqlV_UserCertProviderBase : V_UserCertProviderBase
 	{
 		private string _connectionString;
-		private bool _useStoredProcedure;
-		private string _providerInvariantName;
 
 		#region Constructors
 
-		public SqlV_UserCertProviderBase() {}
-
-		public SqlV_UserCertProviderBase(string connectionString, bool useStoredProcedure, string providerInvariantName)
+		public SqlV_UserCertProviderBase(string connectionString)
 		{
 			this._connectionString = connectionString;
-			this._useStoredProcedure = useStoredProcedure;
-			this._providerInvariantName = providerInvariantName;
-		}
-
-		#endregion
-
-		#region Properties
-
-		public string ConnectionString
-		{
-			get {return this._connectionString;}
-			set {this._connectionString = value;}
-		}
-
-		public bool UseStoredProcedure
-		{
-			get {return this._useStoredProcedure;}
-			set {this._useStoredProcedure = value;}
-		}
-
-		public string ProviderInvariantName
-		{
-			get { return this._providerInvariantName; }
-			set { this._providerInvariantName = value; }
 		}
 
 		#endregion
