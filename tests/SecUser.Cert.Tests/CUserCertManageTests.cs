@@ -96,7 +96,7 @@ public class CUserCertManageTests
     {
         Assert.Equal(T_CertState.Audited, State(Apply("root", admin: true)));
         Assert.Equal(T_CertState.Applying, State(Apply("root2", admin: true)));
-        Assert.True(m_Manage.GetUserInfo(m_Manage.GetCertUserId("root2", T_UserType.Admin)).UserType == T_UserType.Admin);
+        Assert.Equal(T_UserType.Admin, m_Manage.GetUserInfo(m_Manage.GetCertUserId("root2", T_UserType.Admin)).UserType);
     }
 
     [Fact]
