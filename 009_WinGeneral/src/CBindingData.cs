@@ -263,7 +263,7 @@ namespace WinGeneral
 
             ArrayList para = new ArrayList();
             string paraName = "MyPara";
-            if (sql.Trim() == "")
+            if (sql.Trim() == "" && table.Rows.Count > 0)
             {
                 sql += " where ";
             }
@@ -330,7 +330,7 @@ namespace WinGeneral
                 {
                     // The parameters are cloned so the array passed to Excute holds instances that
                     // belong to no other parameter collection.
-                    pp[k] = (SqlParameter)((SqlParameter)para[k]).Clone();
+                    pp[k] = (SqlParameter)((ICloneable)para[k]).Clone();
                 }
 
                 {
@@ -427,8 +427,8 @@ namespace WinGeneral
                         int i = 0;
                         foreach (SqlParameter pp in paraarr)
                         {
-                            para[i] = (SqlParameter)pp.Clone();
-                            para2[i] = (SqlParameter)pp.Clone();
+                            para[i] = (SqlParameter)((ICloneable)pp).Clone();
+                            para2[i] = (SqlParameter)((ICloneable)pp).Clone();
                             i += 1;
                         }
 
@@ -610,9 +610,10 @@ namespace WinGeneral
         /// <param name="e"></param>
         private void bindingNavigatorUpdateItem_Click(object sender, EventArgs e)
         {
-            // Update only switches the buttons into edit mode. The bound controls edit the current
-            // row directly.
+            // Update switches the buttons into edit mode. The bound controls edit the current
+            // row directly; the edit is begun here, as Mono's bindings do not, so Cancel can undo it.
             m_IsSave = false;
+            (m_BindingSource.Current as IEditableObject)?.BeginEdit();
             AfterAddUpdate();
         }
 
@@ -625,8 +626,9 @@ namespace WinGeneral
         {
             m_IsSave = false;
             // AddNew creates the row; column default values set through SetControlDefault are
-            // filled in by the DataTable.
-            m_BindingSource.AddNew();
+            // filled in by the DataTable. The position moves to the new row here, as Mono's
+            // BindingSource does not move it.
+            m_BindingSource.Position = m_BindingSource.IndexOf(m_BindingSource.AddNew());
             AfterAddUpdate();
         }
 
