@@ -53,6 +53,9 @@ namespace WinGeneral
         /// </summary>
         private void FormYesNo_Resize(object sender, EventArgs e)
         {
+            // The form is also resized before Load when it is scaled to the system font; the gaps
+            // are not measured yet then, and the layout is left as scaled.
+            if (this.buttonHight == 0) return;
             textBoxInform.Height = this.Height - this.textHight - 15;
             textBoxInform.Width = this.Width - this.textWith - 15;
 
