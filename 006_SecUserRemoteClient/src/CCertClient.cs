@@ -171,7 +171,7 @@ namespace SecUser.Remote.Client
             apply.IsAdmin = isAdmin;
 
             object response;
-            if (!SendMsg((int)MsgEvent.APPLY, apply, out response))
+            if (!SendMsg((int)T_CertEventNo.EV_APPLY, apply, out response))
                 return INVALID_CERT_ID;
 
             T_ApplyAck applyAck = (T_ApplyAck) response;
@@ -191,7 +191,7 @@ namespace SecUser.Remote.Client
             //需要传递cert id过去
             getCert.CertId = certId;
             object response;
-            if (!SendMsg((int)MsgEvent.GET_CERT, getCert, out response))
+            if (!SendMsg((int)T_CertEventNo.EV_GET_CERT, getCert, out response))
                 return null;
 
             T_GetCertAck certAck = (T_GetCertAck) response;
@@ -206,7 +206,7 @@ namespace SecUser.Remote.Client
             }
             catch(Exception e)
             {
-                OnCertErrorEvent(T_CertErrorCode.GET_CERT_SAVE_FAILED, e.Message, e.StackTrace);
+                OnCertErrorEvent(T_CertErrorCode.SaveLocalCertFail, e.Message, e.StackTrace);
             }
             return null;
         }
@@ -225,11 +225,11 @@ namespace SecUser.Remote.Client
             }
             catch(Exception e)
             {
-                OnCertErrorEvent(T_CertErrorCode.GET_LOCAL_CERT_FAILED, e.Message, e.StackTrace);
+                OnCertErrorEvent(T_CertErrorCode.GetLocalCertFail, e.Message, e.StackTrace);
                 return null;
             }
             if (cert == null) {
-                OnCertErrorEvent(T_CertErrorCode.GET_LOCAL_CERT_FAILED, "", "GetLogonInfo");
+                OnCertErrorEvent(T_CertErrorCode.GetLocalCertFail, "", "GetLogonInfo");
                 return null;
             }
             T_LogonInfo logonInfo = new T_LogonInfo();
@@ -252,7 +252,7 @@ namespace SecUser.Remote.Client
             logonAck = null;
             privateKey = null;
             if (certId < 0) {
-                OnCertErrorEvent(T_CertErrorCode.INVALID_CERT_ID, "", "");
+                OnCertErrorEvent(T_CertErrorCode.InvalidCertId, "", "");
                 return false;
             }
             System.Diagnostics.Debug.Assert(GetLocalCertEvent != null);
@@ -262,7 +262,7 @@ namespace SecUser.Remote.Client
             }
             catch(Exception e)
             {
-                OnCertErrorEvent(T_CertErrorCode.GET_LOCAL_CERT_FAILED, e.Message, e.StackTrace);
+                OnCertErrorEvent(T_CertErrorCode.GetLocalCertFail, e.Message, e.StackTrace);
                 return false;
             }
             //本地没有证书时，从服务器取回并保存
@@ -280,7 +280,7 @@ namespace SecUser.Remote.Client
             logonObj.PrivateKey = Security.RSAEncryption.RSAEncryptString(privateKey, pubKey);
 
             object response;
-            if (!SendMsg((int)MsgEvent.LOGON, logonObj, out response))
+            if (!SendMsg((int)T_CertEventNo.EV_LOGON, logonObj, out response))
                 return false;
 
             logonAck = (T_LogonAck) response;
@@ -291,7 +291,7 @@ namespace SecUser.Remote.Client
         {
             updateAck = null;
             if (certId < 0) {
-                OnCertErrorEvent(T_CertErrorCode.INVALID_CERT_ID, "", "");
+                OnCertErrorEvent(T_CertErrorCode.InvalidCertId, "", "");
                 return false;
             }
             System.Diagnostics.Debug.Assert(GetLocalCertEvent != null);
@@ -302,7 +302,7 @@ namespace SecUser.Remote.Client
                 return false;
 
             object response;
-            if (!SendMsg((int)MsgEvent.UPDATE, updateObj, out response))
+            if (!SendMsg((int)T_CertEventNo.EV_UPDATE, updateObj, out response))
                 return false;
 
             updateAck = (T_UpdateAck) response;
@@ -312,7 +312,7 @@ namespace SecUser.Remote.Client
         public bool Check(T_Opr opr, string userName, string password, int certId)
         {
             if (certId < 0) {
-                OnCertErrorEvent(T_CertErrorCode.INVALID_CERT_ID, "", "");
+                OnCertErrorEvent(T_CertErrorCode.InvalidCertId, "", "");
                 return false;
             }
             System.Diagnostics.Debug.Assert(GetLocalCertEvent != null);
@@ -324,7 +324,7 @@ namespace SecUser.Remote.Client
                 return false;
 
             object response;
-            if (!SendMsg((int)MsgEvent.CHECK, checkObj, out response))
+            if (!SendMsg((int)T_CertEventNo.EV_CHECK, checkObj, out response))
                 return false;
 
             return true;
@@ -333,7 +333,7 @@ namespace SecUser.Remote.Client
         public bool Revoke(string userName, string password, int certId)
         {
             if (certId < 0) {
-                OnCertErrorEvent(T_CertErrorCode.INVALID_CERT_ID, "", "");
+                OnCertErrorEvent(T_CertErrorCode.InvalidCertId, "", "");
                 return false;
             }
             System.Diagnostics.Debug.Assert(GetLocalCertEvent != null);
@@ -344,7 +344,7 @@ namespace SecUser.Remote.Client
                 return false;
 
             object response;
-            if (!SendMsg((int)MsgEvent.REVOKE, revokeObj, out response))
+            if (!SendMsg((int)T_CertEventNo.EV_REVOKE, revokeObj, out response))
                 return false;
 
             return true;
@@ -353,7 +353,7 @@ namespace SecUser.Remote.Client
         public bool Logout(int certId, string token)
         {
             if (certId < 0) {
-                OnCertErrorEvent(T_CertErrorCode.INVALID_CERT_ID, "", "");
+                OnCertErrorEvent(T_CertErrorCode.InvalidCertId, "", "");
                 return false;
             }
             T_Logout logoutObj = new T_Logout();
@@ -361,7 +361,7 @@ namespace SecUser.Remote.Client
             logoutObj.Token = token;
 
             object response;
-            if (!SendMsg((int)MsgEvent.LOGOUT, logoutObj, out response))
+            if (!SendMsg((int)T_CertEventNo.EV_LOGOUT, logoutObj, out response))
                 return false;
 
             return true;

@@ -133,7 +133,7 @@ namespace SecUser.Remote.Server
             }
             catch (Exception e)
             {
-                response = new T_CertError(T_CertErrorCode.InternalError, e.Message, e.StackTrace);
+                response = new T_CertError(T_CertErrorCode.Unknow, e.Message, e.StackTrace);
             }
         }
 
@@ -157,18 +157,18 @@ namespace SecUser.Remote.Server
                 out rsaParameters, out strKey, out certState, out bIsAdmin);
             switch (certState)
             {
-                case  ISecUser.T_CertState.LockWait:
-                    throw new CertException(T_CertErrorCode.LockWait);
-                case  ISecUser.T_CertState.Lock:
-                    throw new CertException(T_CertErrorCode.Locked);
-                case ISecUser.T_CertState.Missing:
-                    throw new CertException(T_CertErrorCode.Missing);
-                case ISecUser.T_CertState.UnusedWait:
-                    throw new CertException(T_CertErrorCode.UnusedWait);
-                case ISecUser.T_CertState.Using:
+                case  ISecUser.T_CertState.Applying:
+                    throw new CertException(T_CertErrorCode.CertNeedAudit);
+                case  ISecUser.T_CertState.Refused:
+                    throw new CertException(T_CertErrorCode.CertRefused);
+                case ISecUser.T_CertState.Idle:
+                    throw new CertException(T_CertErrorCode.CertNotExists);
+                case ISecUser.T_CertState.Audited:
+                    throw new CertException(T_CertErrorCode.CertNotRelease);
+                case ISecUser.T_CertState.Released:
                     break;
                 default:
-                    throw new CertException(T_CertErrorCode.UnknownCertState, string.Format("State={0}", certState));
+                    throw new CertException(T_CertErrorCode.UnKnowCertState, string.Format("State={0}", certState));
             }
             if (bIsAdmin)
             {
@@ -176,7 +176,7 @@ namespace SecUser.Remote.Server
             }
             else
             {
-                userType = ISecUser.T_UserType.User; 
+                userType = ISecUser.T_UserType.Normal; 
             }
 
             if (logonInfo.Identifier != null)
@@ -186,7 +186,7 @@ namespace SecUser.Remote.Server
                 string strDesKey = null;
                 if (logonInfo.IdPrivateKey == null)
                 {
-                    throw new CertException(T_CertErrorCode.NeedIdPrivateKey);
+                    throw new CertException(T_CertErrorCode.NullApplyPKey);
                 }
 
                 try
@@ -195,7 +195,7 @@ namespace SecUser.Remote.Server
                 }
                 catch
                 {
-                    throw new CertException(T_CertErrorCode.InvalidIdPrivateKey);
+                    throw new CertException(T_CertErrorCode.InvalidApplyPKey);
                 }
 
                 try
@@ -204,13 +204,13 @@ namespace SecUser.Remote.Server
                 }
                 catch
                 {
-                    throw new CertException(T_CertErrorCode.InvalidIdentifier);
+                    throw new CertException(T_CertErrorCode.InvalidApplyRSAKey);
                 }
 
 
                 if (logonInfo.Identifier != strKey)
                 {
-                    throw new CertException(T_CertErrorCode.IdentifierMismatch);
+                    throw new CertException(T_CertErrorCode.InvalidClient);
                 }
             }
             String strPassword = Security.RSAEncryption.RSADecryptString(
@@ -219,7 +219,7 @@ namespace SecUser.Remote.Server
                 logonInfo.UserName, strPassword);
             if (userId == null)
             {
-                throw new CertException(T_CertErrorCode.InvalidUserNameOrPassword);
+                throw new CertException(T_CertErrorCode.InvalidUserPwd);
             }
             return userId;
         }
@@ -266,18 +266,18 @@ namespace SecUser.Remote.Server
                 out rsaParameters, out strKey, out certState, out bIsAdmin);
             switch (certState)
             {
-                case ISecUser.T_CertState.LockWait:
-                    throw new CertException(T_CertErrorCode.LockWait);
-                case ISecUser.T_CertState.Lock:
-                    throw new CertException(T_CertErrorCode.Locked);
-                case ISecUser.T_CertState.Missing:
-                    throw new CertException(T_CertErrorCode.Missing);
-                case ISecUser.T_CertState.UnusedWait:
-                    throw new CertException(T_CertErrorCode.UnusedWait);
-                case ISecUser.T_CertState.Using:
+                case ISecUser.T_CertState.Applying:
+                    throw new CertException(T_CertErrorCode.CertNeedAudit);
+                case ISecUser.T_CertState.Refused:
+                    throw new CertException(T_CertErrorCode.CertRefused);
+                case ISecUser.T_CertState.Idle:
+                    throw new CertException(T_CertErrorCode.CertNotExists);
+                case ISecUser.T_CertState.Audited:
+                    throw new CertException(T_CertErrorCode.CertNotRelease);
+                case ISecUser.T_CertState.Released:
                     break;
                 default:
-                    throw new CertException(T_CertErrorCode.UnknownCertState, string.Format("State={0}", certState));
+                    throw new CertException(T_CertErrorCode.UnKnowCertState, string.Format("State={0}", certState));
             }
             try
             {
@@ -286,7 +286,7 @@ namespace SecUser.Remote.Server
             }
             catch
             {
-                throw new CertException(T_CertErrorCode.InvalidIdPrivateKey);
+                throw new CertException(T_CertErrorCode.InvalidApplyPKey);
             }
 
             //各种检查均完成，现在可以清除旧缓存，生成用户缓存信息
@@ -352,7 +352,7 @@ namespace SecUser.Remote.Server
                 userId = UserCertManage.GetCertUserId(logonInfo.UserName, userType);
                 if (!UserCertManage.GetCanBackRestoreCert((int)userId))
                 {
-                    throw new CertException(T_CertErrorCode.MoreThanMaxBackRestore);
+                    throw new CertException(T_CertErrorCode.CannotBackupRestore);
                 }
             }
         }
@@ -402,7 +402,7 @@ namespace SecUser.Remote.Server
                 string strDesKey = null;
                 if (applyInfo.IdPrivateKey == null)
                 {
-                    throw new CertException(T_CertErrorCode.NeedIdPrivateKey);
+                    throw new CertException(T_CertErrorCode.NullApplyPKey);
                 }
 
                 try
@@ -411,7 +411,7 @@ namespace SecUser.Remote.Server
                 }
                 catch
                 {
-                    throw new CertException(T_CertErrorCode.InvalidIdPrivateKey);
+                    throw new CertException(T_CertErrorCode.InvalidApplyPKey);
                 }
 
                 try
@@ -420,7 +420,7 @@ namespace SecUser.Remote.Server
                 }
                 catch
                 {
-                    throw new CertException(T_CertErrorCode.InvalidIdentifier);
+                    throw new CertException(T_CertErrorCode.InvalidApplyRSAKey);
                 }
             }
 
@@ -428,7 +428,7 @@ namespace SecUser.Remote.Server
                 applyInfo.UserName, applyInfo.Password);
             if (userId == null)
             {
-                response = new T_CertError(T_CertErrorCode.InvalidUserNameOrPassword);
+                response = new T_CertError(T_CertErrorCode.InvalidUserPwd);
                 return;
             }
 
@@ -458,7 +458,7 @@ namespace SecUser.Remote.Server
                 string strDesKey = null;
                 if (getCert.IdPrivateKey == null)
                 {
-                    throw new CertException(T_CertErrorCode.NeedIdPrivateKey);
+                    throw new CertException(T_CertErrorCode.NullApplyPKey);
                 }
 
                 try
@@ -467,7 +467,7 @@ namespace SecUser.Remote.Server
                 }
                 catch
                 {
-                    throw new CertException(T_CertErrorCode.InvalidIdPrivateKey);
+                    throw new CertException(T_CertErrorCode.InvalidApplyPKey);
                 }
 
                 try
@@ -476,14 +476,14 @@ namespace SecUser.Remote.Server
                 }
                 catch
                 {
-                    throw new CertException(T_CertErrorCode.InvalidIdentifier);
+                    throw new CertException(T_CertErrorCode.InvalidApplyRSAKey);
                 }
             }
 
             Object userId = UserPassword.CheckUserPassword(getCert.UserName, getCert.Password);
             if (userId == null)
             {
-                response = new T_CertError(T_CertErrorCode.InvalidUserNameOrPassword);
+                response = new T_CertError(T_CertErrorCode.InvalidUserPwd);
                 return;
             }
 

@@ -8,7 +8,6 @@ using System.Web.SessionState;
 using System.Web.UI.HtmlControls;
 using System.Net.Sockets;
 using System.Security.Cryptography;
-using LanreTec;
 using SecUser.Remote.Entities;
 
 

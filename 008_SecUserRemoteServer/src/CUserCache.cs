@@ -113,7 +113,7 @@ namespace SecUser.Remote.Server
             }
             catch (Exception e)
             {
-                throw new CertException(T_CertErrorCode.InternalError, e.Message, e.StackTrace);
+                throw new CertException(T_CertErrorCode.Unknow, e.Message, e.StackTrace);
             }
         }
 
@@ -206,7 +206,7 @@ namespace SecUser.Remote.Server
                 if (t_CacheUnit == null)
                 {
                     userCurState = new T_UserCurState(false, iCertId, DateTime.Now,
-                        DateTime.Now, ISecUser.T_UserType.User, 0);
+                        DateTime.Now, ISecUser.T_UserType.Normal, 0);
                 }
                 else
                 {
@@ -215,11 +215,11 @@ namespace SecUser.Remote.Server
                     {
                         Remove(iCertId);
                         userCurState = new T_UserCurState(false, iCertId, DateTime.Now,
-                            DateTime.Now, ISecUser.T_UserType.User, 0);
+                            DateTime.Now, ISecUser.T_UserType.Normal, 0);
                     }
                     else
                     {
-                        ISecUser.T_UserType userType = ISecUser.T_UserType.User;
+                        ISecUser.T_UserType userType = ISecUser.T_UserType.Normal;
                         if (t_CacheUnit.IsAdmin)
                         {
                             userType = ISecUser.T_UserType.Admin;

@@ -10,7 +10,6 @@ using System.Web.UI.HtmlControls;
 using System.Net.Sockets;
 using System.IO;
 using System.Security.Cryptography;
-using LanreTec;
 
 
 
@@ -148,7 +147,7 @@ namespace SecUser.Remote.Server
             if (cookieCertId == null)
             {
                 HttpContext.Current.Response.Write("<!--InvalidVisitor_NeedCertId!-->");
-                PageError(Entities.T_CertErrorCode.NeedCertId, "");
+                PageError(Entities.T_CertErrorCode.BasePageNoCertId, "");
                 HttpContext.Current.Response.End();
                 return;
             }
@@ -156,7 +155,7 @@ namespace SecUser.Remote.Server
             if (cookieCertId.Value == "-1")
             {
                 HttpContext.Current.Response.Write("<!--InvalidVisitor_NeedCertId!-->");
-                PageError(Entities.T_CertErrorCode.NeedCertId, "");
+                PageError(Entities.T_CertErrorCode.BasePageNoCertId, "");
                 HttpContext.Current.Response.End();
                 return;
             }
@@ -164,7 +163,7 @@ namespace SecUser.Remote.Server
             HttpCookie cookieToken = HttpContext.Current.Request.Cookies["Token"];
             if (cookieToken == null)
             {
-                PageError(Entities.T_CertErrorCode.NeedToken, "");
+                PageError(Entities.T_CertErrorCode.BasePageNoToken, "");
                 HttpContext.Current.Response.End();
                 return;
             }
@@ -172,7 +171,7 @@ namespace SecUser.Remote.Server
             m_Unit = CUserCache.GetCacheUnit(cookieCertId.Value);
             if (m_Unit == null)
             {
-                PageError(Entities.T_CertErrorCode.CannotFindUserInfoById, cookieCertId.Value);
+                PageError(Entities.T_CertErrorCode.BasePageIvalidCertId, cookieCertId.Value);
                 HttpContext.Current.Response.End();
                 return;
             }
@@ -197,7 +196,7 @@ namespace SecUser.Remote.Server
 
                     if (bInvalid)
                     {
-                        PageError(Entities.T_CertErrorCode.InvalidTokenOfCookie, m_Unit.Token.ToString() + "," + iClientToken.ToString());
+                        PageError(Entities.T_CertErrorCode.BasePageIvalidToken, m_Unit.Token.ToString() + "," + iClientToken.ToString());
                         HttpContext.Current.Response.End();
                         return;
                     }
@@ -205,7 +204,7 @@ namespace SecUser.Remote.Server
             }
             catch(Exception e)//解密TOKEN的过程出错，可能是KEY错误或TOKEN被篡改
             {
-                PageError(Entities.T_CertErrorCode.InvalidTokenOfCookie,
+                PageError(Entities.T_CertErrorCode.BasePageIvalidToken,
                     string.Format("Token={0};StrToken={1};Msg={2}", 
                     cookieToken.Value, strToken, e.Message));
                 HttpContext.Current.Response.End();
@@ -216,7 +215,7 @@ namespace SecUser.Remote.Server
             if (tsLastToken.TotalSeconds > m_Unit.VisitExpired)
             {
                 HttpContext.Current.Cache.Remove(cookieCertId.Value);
-                PageError(Entities.T_CertErrorCode.TimeOut, tsLastToken.TotalSeconds.ToString());
+                PageError(Entities.T_CertErrorCode.BasePageExpired, tsLastToken.TotalSeconds.ToString());
                 HttpContext.Current.Response.End();
                 return;
             }
