@@ -8,7 +8,7 @@ namespace SecUser.Remote.Client {
     //
     // 加解密算法
     //
-    class CSecurity {
+    public class CSecurity {
 
         public static String DesEncryptString(String inputString, string encryptKey) {
             byte[] key = null;

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Net;
 using System.Security.Cryptography;
 using Security;
@@ -64,7 +65,7 @@ namespace WebComm
             }
             try
             {
-                response = T_SecMsg.Deserialize(T_SecMsg.Des((byte[])reply, keyIv, false));
+                response = T_SecMsg.Deserialize(new MemoryStream(T_SecMsg.Des((byte[])reply, keyIv, false)));
             }
             catch (Exception e)
             {
@@ -91,7 +92,7 @@ namespace WebComm
             }
             try
             {
-                return T_SecMsg.Deserialize(reply);
+                return T_SecMsg.Deserialize(new MemoryStream(reply));
             }
             catch (Exception e)
             {

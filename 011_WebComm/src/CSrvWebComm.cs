@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Security.Cryptography;
-using General;
 using Security;
 
 namespace WebComm
@@ -72,9 +71,7 @@ namespace WebComm
             object reply;
             try
             {
-                object obj;
-                CSerialization.DeserializeBinary(input, out obj);
-                T_SecMsg msg = (T_SecMsg)obj;
+                T_SecMsg msg = (T_SecMsg)T_SecMsg.Deserialize(input);
                 if (msg.Event == (int)MsgEvent.REQUEST_KEY)
                 {
                     reply = m_PublicKey;
@@ -83,7 +80,7 @@ namespace WebComm
                 {
                     byte[] keyIv = RSAEncryption.RSADecrypt(msg.Key, m_PrivateKey);
                     object response;
-                    m_ProcessMessage(msg.Event, T_SecMsg.Deserialize(T_SecMsg.Des(msg.Data, keyIv, false)), out response);
+                    m_ProcessMessage(msg.Event, T_SecMsg.Deserialize(new MemoryStream(T_SecMsg.Des(msg.Data, keyIv, false))), out response);
                     reply = T_SecMsg.Des(T_SecMsg.Serialize(response), keyIv, true);
                 }
             }

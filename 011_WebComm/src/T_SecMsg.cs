@@ -24,21 +24,21 @@ namespace WebComm
         public byte[] Data;
 
         /// <summary>
-        /// 对象序列化成字节串
+        /// 对象序列化成字节串；对象放在单元素数组中，因此可以为null（如无返回数据的应答）
         /// </summary>
         public static byte[] Serialize(object obj)
         {
-            return ((MemoryStream)CSerialization.SerializeBinary(obj)).ToArray();
+            return ((MemoryStream)CSerialization.SerializeBinary(new object[] { obj })).ToArray();
         }
 
         /// <summary>
-        /// 从字节串反序列化出对象
+        /// 从流中反序列化出Serialize写入的对象
         /// </summary>
-        public static object Deserialize(byte[] buf)
+        public static object Deserialize(Stream s)
         {
             object obj;
-            CSerialization.DeserializeBinary(new MemoryStream(buf), out obj);
-            return obj;
+            CSerialization.DeserializeBinary(s, out obj);
+            return ((object[])obj)[0];
         }
 
         /// <summary>
