@@ -1,0 +1,1 @@
+<%@ Page Language="C#" Inherits="SecUser.Remote.Web.HomePage" %>
