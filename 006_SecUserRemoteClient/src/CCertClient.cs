@@ -106,11 +106,11 @@ namespace SecUser.Remote.Client
             }
             catch(WebComm.CCommException ex)
             {
-                OnWebCommErrorEvent(ex.ErrorCode, ex.Message, ex.StackTrace);
+                OnWebCommErrorEvent?.Invoke(ex.ErrorCode, ex.Message, ex.StackTrace);
             }
             catch (Exception e)
             {
-                OnCertErrorEvent((T_CertErrorCode)ushort.MaxValue, e.Message, e.StackTrace);
+                OnCertErrorEvent?.Invoke((T_CertErrorCode)ushort.MaxValue, e.Message, e.StackTrace);
             }
             return false;
         }
@@ -140,11 +140,11 @@ namespace SecUser.Remote.Client
                 }
                 catch(WebComm.CCommException ex)
                 {
-                    OnWebCommErrorEvent(ex.ErrorCode, ex.Message, ex.StackTrace);
+                    OnWebCommErrorEvent?.Invoke(ex.ErrorCode, ex.Message, ex.StackTrace);
                 }
                 catch (Exception e)
                 {
-                    OnCertErrorEvent((T_CertErrorCode)ushort.MaxValue, e.Message, e.StackTrace);
+                    OnCertErrorEvent?.Invoke((T_CertErrorCode)ushort.MaxValue, e.Message, e.StackTrace);
                 }
             }
             else
@@ -206,7 +206,7 @@ namespace SecUser.Remote.Client
             }
             catch(Exception e)
             {
-                OnCertErrorEvent(T_CertErrorCode.SaveLocalCertFail, e.Message, e.StackTrace);
+                OnCertErrorEvent?.Invoke(T_CertErrorCode.SaveLocalCertFail, e.Message, e.StackTrace);
             }
             return null;
         }
@@ -225,11 +225,11 @@ namespace SecUser.Remote.Client
             }
             catch(Exception e)
             {
-                OnCertErrorEvent(T_CertErrorCode.GetLocalCertFail, e.Message, e.StackTrace);
+                OnCertErrorEvent?.Invoke(T_CertErrorCode.GetLocalCertFail, e.Message, e.StackTrace);
                 return null;
             }
             if (cert == null) {
-                OnCertErrorEvent(T_CertErrorCode.GetLocalCertFail, "", "GetLogonInfo");
+                OnCertErrorEvent?.Invoke(T_CertErrorCode.GetLocalCertFail, "", "GetLogonInfo");
                 return null;
             }
             T_LogonInfo logonInfo = new T_LogonInfo();
@@ -252,7 +252,7 @@ namespace SecUser.Remote.Client
             logonAck = null;
             privateKey = null;
             if (certId < 0) {
-                OnCertErrorEvent(T_CertErrorCode.InvalidCertId, "", "");
+                OnCertErrorEvent?.Invoke(T_CertErrorCode.InvalidCertId, "", "");
                 return false;
             }
             System.Diagnostics.Debug.Assert(GetLocalCertEvent != null);
@@ -262,7 +262,7 @@ namespace SecUser.Remote.Client
             }
             catch(Exception e)
             {
-                OnCertErrorEvent(T_CertErrorCode.GetLocalCertFail, e.Message, e.StackTrace);
+                OnCertErrorEvent?.Invoke(T_CertErrorCode.GetLocalCertFail, e.Message, e.StackTrace);
                 return false;
             }
             //本地没有证书时，从服务器取回并保存
@@ -291,7 +291,7 @@ namespace SecUser.Remote.Client
         {
             updateAck = null;
             if (certId < 0) {
-                OnCertErrorEvent(T_CertErrorCode.InvalidCertId, "", "");
+                OnCertErrorEvent?.Invoke(T_CertErrorCode.InvalidCertId, "", "");
                 return false;
             }
             System.Diagnostics.Debug.Assert(GetLocalCertEvent != null);
@@ -312,7 +312,7 @@ namespace SecUser.Remote.Client
         public bool Check(T_Opr opr, string userName, string password, int certId)
         {
             if (certId < 0) {
-                OnCertErrorEvent(T_CertErrorCode.InvalidCertId, "", "");
+                OnCertErrorEvent?.Invoke(T_CertErrorCode.InvalidCertId, "", "");
                 return false;
             }
             System.Diagnostics.Debug.Assert(GetLocalCertEvent != null);
@@ -333,7 +333,7 @@ namespace SecUser.Remote.Client
         public bool Revoke(string userName, string password, int certId)
         {
             if (certId < 0) {
-                OnCertErrorEvent(T_CertErrorCode.InvalidCertId, "", "");
+                OnCertErrorEvent?.Invoke(T_CertErrorCode.InvalidCertId, "", "");
                 return false;
             }
             System.Diagnostics.Debug.Assert(GetLocalCertEvent != null);
@@ -353,7 +353,7 @@ namespace SecUser.Remote.Client
         public bool Logout(int certId, string token)
         {
             if (certId < 0) {
-                OnCertErrorEvent(T_CertErrorCode.InvalidCertId, "", "");
+                OnCertErrorEvent?.Invoke(T_CertErrorCode.InvalidCertId, "", "");
                 return false;
             }
             T_Logout logoutObj = new T_Logout();

@@ -36,8 +36,8 @@ namespace SecUser.Remote.Client {
                 cStream.FlushFinalBlock();
                 return Convert.ToBase64String(mStream.ToArray());
             } catch {
-                //如果加密失败，返回原串
-                return inputString;
+                //加密失败时抛出异常，不把原串当作密文返回
+                throw;
             }
         }
 

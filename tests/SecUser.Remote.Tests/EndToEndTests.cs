@@ -115,5 +115,8 @@ public class EndToEndTests : IDisposable
         client.Url = "http://127.0.0.1:1/CertServer.ashx";
         Assert.False(client.Logout(certId, ""));
         Assert.Equal(new[] { "NetError" }, errors);
+        // Without error handlers a failure still answers false; a DES key under 8 bytes is refused.
+        Assert.False(new CCertClient { Url = client.Url }.Logout(certId, ""));
+        Assert.Throws<ArgumentOutOfRangeException>(() => CSecurity.DesEncryptString("1", "short"));
     }
 }
