@@ -129,11 +129,13 @@ namespace SecUser.Remote.Server
             }
             catch (CertException c)
             {
-                response = c.CertError;
+                //服务器的调用栈不回传给客户端
+                response = new T_CertError(c.CertError.Error, c.CertError.ErrMsg);
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                response = new T_CertError(T_CertErrorCode.Unknow, e.Message, e.StackTrace);
+                //意外异常只回传错误码，不泄露服务器内部信息
+                response = new T_CertError(T_CertErrorCode.Unknow);
             }
         }
 

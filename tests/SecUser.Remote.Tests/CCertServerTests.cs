@@ -87,6 +87,13 @@ public class CCertServerTests
     }
 
     [Fact]
+    public void UnexpectedErrorsReturnNoServerInternals()
+    {
+        T_CertError error = (T_CertError)Send(T_CertEventNo.EV_APPLY, new T_Logout());
+        Assert.Equal(new object[] { T_CertErrorCode.Unknow, null, null }, new object[] { error.Error, error.ErrMsg, error.StackTrace });
+    }
+
+    [Fact]
     public void IdentifierMustMatchTheCertificates()
     {
         m_Certs.Identifier = "client-1";
