@@ -299,15 +299,17 @@ namespace SecUser.Cert.BLL
             }
         }
 
+        private static string m_AdminHomePage;
+
         /// <summary>
         /// Unlike the other settings, this one lives in the application configuration, not in the
-        /// database.
+        /// database. A value set here comes before it for the running process.
         /// </summary>
         public string AdminHomePage
         {
             get
             {
-                string pageUrl = ConfigurationManager.AppSettings[ADMIN_HOME_PAGE];
+                string pageUrl = m_AdminHomePage ?? ConfigurationManager.AppSettings[ADMIN_HOME_PAGE];
                 // A key absent from the app settings yields null, which is mapped to
                 // "about:blank". An empty value is returned as it stands.
                 if (pageUrl == null)
@@ -321,9 +323,9 @@ namespace SecUser.Cert.BLL
             }
             set
             {
-                // This writes only to the in-memory AppSettings collection of the running process.
-                // Nothing here saves it to the configuration file.
-                ConfigurationManager.AppSettings[ADMIN_HOME_PAGE] = value;
+                // The AppSettings collection is read-only at run time, so the value is kept in memory
+                // for the running process. Nothing here saves it to the configuration file.
+                m_AdminHomePage = value;
             }
         }
 

@@ -777,7 +777,7 @@ namespace SecUser.Cert.BLL
             bool bFind = false;
             foreach (SqlParameter parameter in parameters)
             {
-                if (parameter.ParameterName.Equals("CertState", StringComparison.CurrentCultureIgnoreCase))
+                if (parameter.ParameterName.TrimStart('@').Equals("CertState", StringComparison.CurrentCultureIgnoreCase))
                 {
                     bFind = true;
                     break;
@@ -820,7 +820,7 @@ namespace SecUser.Cert.BLL
 
             ParaWhereString sqlOep = new ParaWhereString();
             string where = sqlOep.GetWhereString(condition, parameters);
-            if (where != "")
+            if (!string.IsNullOrEmpty(where))
             {
                 where = where + " and " + strUserIds;
             }

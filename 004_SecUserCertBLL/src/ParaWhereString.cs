@@ -131,11 +131,16 @@ namespace SecUser.Cert.BLL
                  || value is long
                  || value is ulong
                  || value is float
-                 || value is double)
+                 || value is double
+                 || value is decimal)
             {
-                return value.ToString();
+                return Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture);
             }
-            else if (value is string || value is char)
+            else if (value is bool)
+            {
+                return (bool)value ? "1" : "0";
+            }
+            else if (value is string || value is char || value is Guid)
             {
                 // 转义字符：'=》''
                 return "'" + value.ToString().Replace("'", "''") + "'";
@@ -158,7 +163,7 @@ namespace SecUser.Cert.BLL
         }
         public string GetWhereString(string whereString, List<System.Data.SqlClient.SqlParameter> parameters)
         {
-            if (parameters == null) return whereString;
+            if (parameters == null || whereString == null) return whereString;
 
             Clear();
             m_WhereString = whereString;
@@ -170,11 +175,11 @@ namespace SecUser.Cert.BLL
             {
                 if (para.Value == null)
                 {
-                    paraValues["@" + para.ParameterName.ToLower()] = DBNull.Value;
+                    paraValues["@" + para.ParameterName.TrimStart('@').ToLower()] = DBNull.Value;
                 }
                 else
                 {
-                    paraValues["@" + para.ParameterName.ToLower()] = para.Value;
+                    paraValues["@" + para.ParameterName.TrimStart('@').ToLower()] = para.Value;
                 }
             }
 

@@ -174,6 +174,9 @@ public class CUserCertManageTests
         Assert.Equal(new object[] { 4, "CN=b", "home.aspx", 30 },
             new object[] { m_Global.DefaultCertCount, m_Global.CertSubject, m_Global.HomePage, m_Global.VisitExpired });
         Assert.Equal("CN=b", Security.X509Certificate.StringToCert(GetCert("gus", Apply("gus")).CertData).Subject);
+        m_Global.AdminHomePage = "admin.aspx";
+        Assert.Equal("admin.aspx", new CGlobalCfg().AdminHomePage);
+        m_Global.AdminHomePage = null;
     }
 
     [Fact]
@@ -188,9 +191,10 @@ public class CUserCertManageTests
         List<T_UserListInfo> page = m_Manage.SearchUserInfos("", new List<SqlParameter>(), "order by UserId", 1, 2, out count);
         Assert.Equal(3, count);
         Assert.Equal(new[] { "u3" }, page.Select(u => u.UserName));
+        Assert.Equal(3, m_Manage.SearchUserInfos(null, new List<SqlParameter>(), "order by UserId", 0, 10, out count).Count);
 
         List<SqlParameter> parameters = new List<SqlParameter>();
-        parameters.Add(new SqlParameter("CertState", (object)(int)T_CertState.Applying));
+        parameters.Add(new SqlParameter("@CertState", (object)(int)T_CertState.Applying));
         page = m_Manage.SearchUserInfos("CertState = @CertState", parameters, "order by UserId", 0, 10, out count);
         Assert.Equal(1, count);
         T_UserListInfo info = page.Single();

@@ -17,6 +17,9 @@ public class ParaWhereStringTests
         Assert.Equal("UserName = 'O''Brien' and Note = 'a@b' and CertId = 5",
             Where("UserName = @name and Note = 'a@b' and CertId = @CertId",
                 new SqlParameter("Name", "O'Brien"), new SqlParameter("CertId", (object)5)));
+        Assert.Equal("Amount = 1.5 and Flag = 1 and Id = '00000000-0000-0000-0000-000000000000'",
+            Where("Amount = @Amount and Flag = @Flag and Id = @Id",
+                new SqlParameter("@Amount", 1.5m), new SqlParameter("@Flag", true), new SqlParameter("@Id", Guid.Empty)));
     }
 
     [Fact]
