@@ -561,15 +561,23 @@ namespace SecUser.Cert.DAL.Data.SqlClient
 				row["UserId"] = entity.UserId;
 				row["CertId"] = entity.CertId;
 				row["CertState"] = entity.CertState;
-				row["CertData"] = entity.CertData;
-				row["PrivateKey"] = entity.PrivateKey;
-				row["Identifier"] = entity.Identifier;
+				row["CertData"] = (object)entity.CertData ?? DBNull.Value;
+				row["PrivateKey"] = (object)entity.PrivateKey ?? DBNull.Value;
+				row["Identifier"] = (object)entity.Identifier ?? DBNull.Value;
 
 				dataTable.Rows.Add(row);
  			}
 			
 			// Write the rows to the database
-			bulkCopy.WriteToServer(dataTable);
+			try
+			{
+				bulkCopy.WriteToServer(dataTable);
+			}
+			finally
+			{
+				// Releases the connection the bulk copy opened itself; a transaction's stays open.
+				bulkCopy.Close();
+			}
 		
 			
 			// Accept the changes

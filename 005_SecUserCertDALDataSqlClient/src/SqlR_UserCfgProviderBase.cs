@@ -653,10 +653,10 @@ namespace SecUser.Cert.DAL.Data.SqlClient
 					else
 						row["IntValue"] = DBNull.Value;
 					
-					// A null StrValue lands in a nullable column; FieldName and UserId columns
-					// reject null, so such an entity makes Rows.Add throw before anything is
+					// A null StrValue is stored as DBNull in a nullable column; FieldName and UserId
+					// columns reject null, so such an entity makes Rows.Add throw before anything is
 					// written.
-					row["StrValue"] = entity.StrValue;
+					row["StrValue"] = (object)entity.StrValue ?? DBNull.Value;
 	
 					dataTable.Rows.Add(row);
 				}
@@ -664,7 +664,15 @@ namespace SecUser.Cert.DAL.Data.SqlClient
 			
 			// All rows go in one call; if it throws, no entity has had AcceptChanges, so their
 			// states still show Added.
-			bulkCopy.WriteToServer(dataTable);
+			try
+			{
+				bulkCopy.WriteToServer(dataTable);
+			}
+			finally
+			{
+				// Releases the connection the bulk copy opened itself; a transaction's stays open.
+				bulkCopy.Close();
+			}
 			
 			// States are accepted only after the server write succeeded, and the same Added filter
 			// picks the same entities as above.

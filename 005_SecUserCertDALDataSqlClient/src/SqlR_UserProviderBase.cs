@@ -658,7 +658,15 @@ ExecuteNonQuery(db, cmd);
 
 			// Entities are marked clean only after WriteToServer returns. If the copy fails, they
 			// keep the Added state and can be retried.
-			bulkCopy.WriteToServer(dataTable);
+			try
+			{
+				bulkCopy.WriteToServer(dataTable);
+			}
+			finally
+			{
+				// Releases the connection the bulk copy opened itself; a transaction's stays open.
+				bulkCopy.Close();
+			}
 
 			foreach ( R_User entity in entities )
 			{
