@@ -390,7 +390,7 @@ namespace WinGeneral
                                     break;
                                 }
 
-                                sql += string.Format("and [{0}] = @{0}", column.ColumnName);
+                                sql += string.Format(" and [{0}] = @{0}", column.ColumnName);
                                 break;
                             }
                         }
@@ -414,6 +414,9 @@ namespace WinGeneral
                     {
                         break;
                     }
+
+                    // A cleared field is written as NULL, so the database does not keep the old value.
+                    paraarr.Add(new SqlParameter(column.ColumnName, DBNull.Value));
                 }
 
                 if (!hasKey)
@@ -436,8 +439,8 @@ namespace WinGeneral
                         // Otherwise it stays in the table and is inserted by the bulk copy.
                         string sql2 = string.Format("select count(*) from {0} {1}", m_TableName, sql);
                         DataSet ds = m_Database.Query(sql2, para);
-                        // If the count query or the update throws, the row stays in the table and
-                        // goes to the bulk insert.
+                        // If the count query or the update throws, the save stops and reports the
+                        // error, so the row is not bulk inserted a second time.
                         if ((int)ds.Tables[0].Rows[0][0] > 0)
                         {
                             sql2 = CDatabase.GetUpdateSql(m_TableName, para2, sql);
@@ -447,6 +450,7 @@ namespace WinGeneral
                     }
                     catch
                     {
+                        throw;
                     }
                 }
             }
@@ -721,8 +725,8 @@ namespace WinGeneral
                 return;
             }
 
-            // Indices outside the table, such as -1 on a reset, are ignored before the row lookup.
-            if (e.NewIndex >= mp.m_Table.Rows.Count || e.NewIndex < 0)
+            // Indices outside the list, such as -1 on a reset, are ignored before the row lookup.
+            if (e.NewIndex >= mp.m_BindingSource.Count || e.NewIndex < 0)
             {
                 return;
             }
@@ -731,7 +735,8 @@ namespace WinGeneral
             // nothing beyond its defaults.
             if (mp.m_IsSave && !(mp.m_AllowEmptyRow) && e.ListChangedType != ListChangedType.ItemDeleted)
             {
-                DataRow row = mp.m_Table.Rows[e.NewIndex];
+                // The index is the list's, which skips deleted rows, so the row is taken from the list.
+                DataRow row = ((DataRowView)mp.m_BindingSource[e.NewIndex]).Row;
                 bool isEmpty = true;
                 if (row.RowState != DataRowState.Deleted)
                 {

@@ -33,10 +33,12 @@ namespace WinGeneral
         /// </summary>
         public static DialogResult ShowTextBoxYesNoMessageBox(String Text)
         {
-            FormYesNo formYesNo = new FormYesNo();
-            formYesNo.Caption = "Information";
-            formYesNo.Inform = Text;
-            return formYesNo.ShowDialog();
+            using (FormYesNo formYesNo = new FormYesNo())
+            {
+                formYesNo.Caption = "Information";
+                formYesNo.Inform = Text;
+                return formYesNo.ShowDialog();
+            }
         }
 
         /// <summary>

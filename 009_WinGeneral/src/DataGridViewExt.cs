@@ -28,18 +28,24 @@ namespace WinGeneral
                 String filedName;
                 String newName;
 
-                // An item with no "x as y" form uses its trimmed text as both column name and
-                // caption.
+                // An item with no "x as y" form uses its trimmed text, less a table name such as
+                // "t.", as both column name and caption.
                 Match match = Regex.Match(exp, @"(\w+)\s+as\s+(\w+)", RegexOptions.IgnoreCase);
                 if (!match.Success || match.Groups.Count < 3)
                 {
-                    filedName = exp.Trim();
-                    newName = exp.Trim();
+                    filedName = Regex.Replace(exp.Trim(), @"^\w+\.", "");
+                    newName = filedName;
                 }
                 else
                 {
                     filedName = match.Groups[1].Value.Trim();
                     newName = match.Groups[2].Value.Trim();
+                }
+
+                // An item that names no grid column, such as an expression, is skipped.
+                if (dataGridView.Columns[filedName] == null)
+                {
+                    continue;
                 }
 
                 dataGridView.Columns[filedName].Visible = true;

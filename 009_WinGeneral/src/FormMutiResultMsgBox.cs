@@ -37,11 +37,13 @@ namespace WinGeneral
         /// </summary>
         public static T_MutiResult ShowDialog(String Caption, String Text)
         {
-            FormMutiResultMsgBox random = new FormMutiResultMsgBox();
-            random.Text = Caption;
-            random.Info = Text;
-            random.ShowDialog();
-            return random.m_Result;
+            using (FormMutiResultMsgBox random = new FormMutiResultMsgBox())
+            {
+                random.Text = Caption;
+                random.Info = Text;
+                random.ShowDialog();
+                return random.m_Result;
+            }
         }
 
         private void buttonYes_Click(object sender, EventArgs e)

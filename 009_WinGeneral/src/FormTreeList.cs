@@ -29,6 +29,8 @@ namespace WinGeneral
         /// </summary>
         public DialogResult ShowDialog(out Object selectObj)
         {
+            this.result = DialogResult.Cancel;
+            this.output = null;
             this.ShowDialog();
             selectObj = this.output;
             return this.result;

@@ -68,7 +68,7 @@ namespace WinGeneral
         private void FormYesNo_Load(object sender, EventArgs e)
         {
             this.textHight = this.Height - this.textBoxInform.Top - this.textBoxInform.Height;
-            this.textWith = this.Width - this.textBoxInform.Top - this.textBoxInform.Width;
+            this.textWith = this.Width - this.textBoxInform.Left - this.textBoxInform.Width;
             this.buttonHight = this.Height - this.buttonYes.Top - this.buttonYes.Height;
 
             // Focus starts on Yes, so Enter or Space answers Yes.
@@ -76,11 +76,12 @@ namespace WinGeneral
         }
 
         /// <summary>
-        /// Hides Form.ShowDialog so that only Yes or No is returned. m_Yes starts false, so closing
-        /// the window without a button gives No.
+        /// Hides Form.ShowDialog so that only Yes or No is returned. m_Yes is reset to false at each
+        /// show, so closing the window without a button gives No.
         /// </summary>
         public new DialogResult ShowDialog()
         {
+            this.m_Yes = false;
             base.ShowDialog();
             if (this.m_Yes)
                 return DialogResult.Yes;

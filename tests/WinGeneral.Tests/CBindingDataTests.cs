@@ -82,6 +82,9 @@ public class CBindingDataTests
         type("Dan", apply);
         binding.Position = 0;
         Assert.Equal(new[] { "Information: 是否要删除该条记录?" }, Ui.Run(() => del.PerformClick(), Ui.Click("Yes")));
+        add.PerformClick();
+        apply.PerformClick();
+        Assert.Equal(3, binding.Count);
         Assert.Equal("a,Ann,1 b,Bob,1 c,Cid,1", Rows(db));
 
         Assert.Equal(new[] { "Inform: 成功保存到数据库!" }, Ui.Run(() => save.PerformClick()));
@@ -117,6 +120,29 @@ public class CBindingDataTests
         Add(binding, "c", "Cid", 1);
         Assert.Equal("Inform: 成功保存到数据库!", Save(binding));
         Assert.Equal("a,Anna,1 c,Cid,1 x,Xan,2", Rows(db));
+    }
+
+    static void Set(CBindingData binding, int index, string column, object value)
+    {
+        var row = (DataRowView)binding[index];
+        row[column] = value;
+        row.EndEdit();
+    }
+
+    [Fact]
+    public void WithKeysChangedRowsAreUpdatedAndAFailedUpdateIsReported()
+    {
+        CDatabase db = Db("a,Ann,1", "b,Bob,2");
+        var binding = new CBindingData(db, "Person", "");
+        binding.Keys = new ArrayList { "Code", "Name" };
+        Set(binding, 0, "Grp", DBNull.Value);
+        Assert.Equal("Inform: 成功保存到数据库!", Save(binding));
+        Assert.Equal("a,Ann, b,Bob,2", Rows(db));
+
+        binding.Keys = new ArrayList { "Code" };
+        Set(binding, 1, "Name", DBNull.Value);
+        Assert.DoesNotContain("RowNo", Save(binding));
+        Assert.Equal("a,Ann, b,Bob,2", Rows(db));
     }
 
     [Fact]

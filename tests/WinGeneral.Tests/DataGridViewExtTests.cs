@@ -27,6 +27,8 @@ public class DataGridViewExtTests
         DataGridView grid = Grid();
         DataGridViewExt.DisplayColumnsBySql("name, id", grid);
         Assert.Equal("id=id,name=name", Shown(grid));
+        DataGridViewExt.DisplayColumnsBySql("t.memo, count(*) as n", grid);
+        Assert.Equal("memo=memo", Shown(grid));
     }
 
     [Fact]

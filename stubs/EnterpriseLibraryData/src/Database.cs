@@ -177,7 +177,7 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
         }
 
         /// <summary>
-        /// 装入每个有列的结果集，整数值取 Int32
+        /// 装入每个有列的结果集，整数值取 Int32；装入的行与 DataAdapter.Fill 一样为未修改状态
         /// </summary>
         private static int Load(DbCommand run, DataSet result)
         {
@@ -209,6 +209,7 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
                         table.Rows.Add(values);
                     }
                 } while (reader.NextResult());
+                result.AcceptChanges();
                 return reader.RecordsAffected;
             }
         }
