@@ -167,7 +167,7 @@ namespace Security
             X509Certificate2 cert = null;
             try
             {
-                store.Open(OpenFlags.ReadWrite);
+                store.Open(OpenFlags.ReadOnly);
                  foreach (X509Certificate2 o in store.Certificates)
                 {
                     if (o.Subject == subject)
