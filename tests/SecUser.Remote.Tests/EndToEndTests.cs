@@ -12,7 +12,7 @@ using SecUser.Remote.Entities;
 using Xunit;
 
 // J1-J9 and J20: CCertClient against the server, started by the xsp4 stand-in on loopback from a
-// copy of 014_SecUserRemoteWeb with a new database.
+// copy of SecUser.Remote.Web with a new database.
 public class EndToEndTests : IDisposable
 {
     string m_Site = Path.Combine(Path.GetTempPath(), "SecUser.Remote.Tests." + Guid.NewGuid().ToString("N"));
@@ -21,7 +21,7 @@ public class EndToEndTests : IDisposable
 
     public EndToEndTests()
     {
-        string web = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../014_SecUserRemoteWeb");
+        string web = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../SecUser.Remote.Web");
         Directory.CreateDirectory(Path.Combine(m_Site, "bin"));
         Directory.CreateDirectory(Path.Combine(m_Site, "App_Data"));
         File.Copy(Path.Combine(web, "Web.config"), Path.Combine(m_Site, "Web.config"));
