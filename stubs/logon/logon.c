@@ -1,6 +1,6 @@
 /*
  * Stand-in for the Windows logon calls of advapi32.dll and kernel32.dll (LogonUser,
- * DuplicateToken, CloseHandle) that 003 NetworkSecurity.ImpersonateUser makes through
+ * DuplicateToken, CloseHandle) that Security.NetworkSecurity.ImpersonateUser makes through
  * SecuUtil32. A small C library, built with the machine's gcc by Security/Security.csproj
  * into liblogon.so beside Security.dll; Security.dll.config maps both DLL names to it.
  * LogonUser checks the Linux account's password against its shadow entry and hands back the

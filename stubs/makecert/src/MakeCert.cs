@@ -1,4 +1,4 @@
-// Stand-in for the Windows SDK tool makecert.exe, which 003 X509Certificate.CreateCertificate
+// Stand-in for the Windows SDK tool makecert.exe, which Security.X509Certificate.CreateCertificate
 // runs. Mono ships a makecert that makes the certificate but does not know "-ss <store>"; this
 // program hands every other argument to Mono's own makecert (the one beside the running
 // runtime's mscorlib.dll) and then adds the new certificate to the named store itself
