@@ -15,7 +15,7 @@ namespace ISecUser {
         /// <param name="beginDate">证书有效日期的开始日期</param>
         /// <param name="endDate">证书有效日期的结束日期</param>
         /// <param name="serialNumber">证书序列号</param>
-        /// <returns>X509Certiticate2</returns>
+        /// <returns>X509Certificate2</returns>
         X509Certificate2 CreateX509Cert(string friendlyName, string subject, DateTime beginDate, DateTime endDate, int serialNumber, out RSAParameters privateKey);
     }
 }
