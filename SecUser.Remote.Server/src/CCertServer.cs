@@ -102,27 +102,27 @@ namespace SecUser.Remote.Server
             {
                 switch (evt)
                 {
-                    case 1000:
+                    case T_CertEventNo.EV_TEST:
                         break;
-                    case 1001:
+                    case T_CertEventNo.EV_APPLY:
                         ApplyCert((T_Apply)msg, out response);
                         break;
-                    case 1002:
+                    case T_CertEventNo.EV_GET_CERT:
                         GetCert((T_GetCert)msg, out response);
                         break;
-                    case 1003:
+                    case T_CertEventNo.EV_LOGON:
                         Logon((T_Logon)msg, out response);
                         break;
-                    case 1004:
+                    case T_CertEventNo.EV_UPDATE:
                         Update((T_Update)msg, out response);
                         break;
-                    case 1005:
+                    case T_CertEventNo.EV_CHECK:
                         Check((T_Check)msg, out response);
                         break;
-                    case 1006:
+                    case T_CertEventNo.EV_REVOKE:
                         Revoke((T_Revoke)msg, out response);
                         break;
-                    case 1007:
+                    case T_CertEventNo.EV_LOGOUT:
                         Logout((T_Logout)msg, out response);
                         break;
                 }
