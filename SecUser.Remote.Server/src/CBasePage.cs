@@ -276,15 +276,15 @@ namespace SecUser.Remote.Server
         /// <returns>加密后的string型字符串</returns>
         public static string DesEncryptString(string inputString, string encryptKey)
         {
-            byte[] m_key = null;
-            byte[] m_IV = { 0x17, 0x32, 0x56, 0x79, 0x82, 0xAC, 0xFD, 0xEA };
+            byte[] key = null;
+            byte[] iv = { 0x17, 0x32, 0x56, 0x79, 0x82, 0xAC, 0xFD, 0xEA };
             try
             {
-                m_key = System.Text.Encoding.UTF8.GetBytes(encryptKey.Substring(0, 8));
+                key = System.Text.Encoding.UTF8.GetBytes(encryptKey.Substring(0, 8));
                 DESCryptoServiceProvider des = new DESCryptoServiceProvider();
                 byte[] inputByteArray = Encoding.UTF8.GetBytes(inputString);
                 MemoryStream ms = new MemoryStream();
-                CryptoStream cs = new CryptoStream(ms, des.CreateEncryptor(m_key, m_IV),
+                CryptoStream cs = new CryptoStream(ms, des.CreateEncryptor(key, iv),
                     CryptoStreamMode.Write);
                 cs.Write(inputByteArray, 0, inputByteArray.Length);
                 cs.FlushFinalBlock();
@@ -303,14 +303,14 @@ namespace SecUser.Remote.Server
         /// <returns>解密后的string型字符串</returns>
         public static string DesDecryptString(string inputString, string decryptKey)
         {
-            byte[] m_key = null;
-            byte[] m_IV = { 0x17, 0x32, 0x56, 0x79, 0x82, 0xAC, 0xFD, 0xEA };
+            byte[] key = null;
+            byte[] iv = { 0x17, 0x32, 0x56, 0x79, 0x82, 0xAC, 0xFD, 0xEA };
             byte[] inputByteArray = new Byte[inputString.Length];
-            m_key = System.Text.Encoding.UTF8.GetBytes(decryptKey.Substring(0, 8));
+            key = System.Text.Encoding.UTF8.GetBytes(decryptKey.Substring(0, 8));
             DESCryptoServiceProvider des = new DESCryptoServiceProvider();
             inputByteArray = Convert.FromBase64String(inputString) ;
             MemoryStream ms = new MemoryStream();
-            CryptoStream cs = new CryptoStream(ms, des.CreateDecryptor(m_key, m_IV),
+            CryptoStream cs = new CryptoStream(ms, des.CreateDecryptor(key, iv),
                 CryptoStreamMode.Write);
             cs.Write(inputByteArray, 0, inputByteArray.Length);
             cs.FlushFinalBlock();
@@ -325,13 +325,13 @@ namespace SecUser.Remote.Server
         /// <returns>加密后的string型字符串</returns>
         public static string DesEncryptString(byte[] input, string encryptKey)
         {
-            byte[] m_key = null;
-            byte[] m_IV = { 0x17, 0x32, 0x56, 0x79, 0x82, 0xAC, 0xFD, 0xEA };
-            m_key = System.Text.Encoding.UTF8.GetBytes(encryptKey.Substring(0, 8));
+            byte[] key = null;
+            byte[] iv = { 0x17, 0x32, 0x56, 0x79, 0x82, 0xAC, 0xFD, 0xEA };
+            key = System.Text.Encoding.UTF8.GetBytes(encryptKey.Substring(0, 8));
             DESCryptoServiceProvider des = new DESCryptoServiceProvider();
             byte[] inputByteArray = input;
             MemoryStream ms = new MemoryStream();
-            CryptoStream cs = new CryptoStream(ms, des.CreateEncryptor(m_key, m_IV),
+            CryptoStream cs = new CryptoStream(ms, des.CreateEncryptor(key, iv),
                 CryptoStreamMode.Write);
             cs.Write(inputByteArray, 0, inputByteArray.Length);
             cs.FlushFinalBlock();
@@ -345,13 +345,13 @@ namespace SecUser.Remote.Server
         /// <returns>解密后的string型字符串</returns>
         public static byte[] DesDecryptString(byte[] input, string decryptKey)
         {
-            byte[] m_key = null;
-            byte[] m_IV = { 0x17, 0x32, 0x56, 0x79, 0x82, 0xAC, 0xFD, 0xEA };
+            byte[] key = null;
+            byte[] iv = { 0x17, 0x32, 0x56, 0x79, 0x82, 0xAC, 0xFD, 0xEA };
             byte[] inputByteArray = input;
-            m_key = System.Text.Encoding.UTF8.GetBytes(decryptKey.Substring(0, 8));
+            key = System.Text.Encoding.UTF8.GetBytes(decryptKey.Substring(0, 8));
             DESCryptoServiceProvider des = new DESCryptoServiceProvider();
             MemoryStream ms = new MemoryStream();
-            CryptoStream cs = new CryptoStream(ms, des.CreateDecryptor(m_key, m_IV),
+            CryptoStream cs = new CryptoStream(ms, des.CreateDecryptor(key, iv),
                 CryptoStreamMode.Write);
             cs.Write(inputByteArray, 0, inputByteArray.Length);
             cs.FlushFinalBlock();
