@@ -314,8 +314,7 @@ namespace SecUser.Remote.Server
                 CryptoStreamMode.Write);
             cs.Write(inputByteArray, 0, inputByteArray.Length);
             cs.FlushFinalBlock();
-            System.Text.Encoding encoding = new System.Text.UTF8Encoding();
-            return encoding.GetString(ms.ToArray());
+            return new System.Text.UTF8Encoding().GetString(ms.ToArray());
         }
 
         /// <summary>
@@ -355,7 +354,6 @@ namespace SecUser.Remote.Server
                 CryptoStreamMode.Write);
             cs.Write(inputByteArray, 0, inputByteArray.Length);
             cs.FlushFinalBlock();
-            System.Text.Encoding encoding = new System.Text.UTF8Encoding();
             return ms.ToArray();
         }
     }
