@@ -320,7 +320,7 @@ namespace SecUser.Remote.Server
         /// <summary>
         /// 用DES算法加密string型明文
         /// </summary>
-        /// <param name="inputString">被加密字符串</param>
+        /// <param name="input">被加密字符串</param>
         /// <returns>加密后的string型字符串</returns>
         public static string DesEncryptString(byte[] input, string encryptKey)
         {
@@ -340,7 +340,7 @@ namespace SecUser.Remote.Server
         /// <summary>
         /// 用DES算法解密密文
         /// </summary>
-        /// <param name="inputString">被解密字符串</param>
+        /// <param name="input">被解密字符串</param>
         /// <returns>解密后的string型字符串</returns>
         public static byte[] DesDecryptString(byte[] input, string decryptKey)
         {
