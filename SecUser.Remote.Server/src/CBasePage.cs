@@ -186,7 +186,7 @@ namespace SecUser.Remote.Server
                 strToken = CSecurity.DesDecryptString(cookieToken.Value, m_Unit.PrivateKey);
                 iClientToken = int.Parse(strToken);
                 if (m_Unit.Token >= iClientToken)
-                {//首先检查客户的TOKEN值是否合场
+                {//首先检查客户的TOKEN值是否合法
                     bool bInvalid = true;
                     if (m_Unit.Token == iClientToken && tsLastToken.TotalMilliseconds >= 0
                         && tsLastToken.TotalMilliseconds <= 1000)

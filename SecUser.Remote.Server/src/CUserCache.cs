@@ -108,7 +108,7 @@ namespace SecUser.Remote.Server
                 int iToken = int.Parse(strToken);
                 if (unit.Token < iToken)
                 {
-                    Remove(certId);//退出，删除京堂中的证书标识垸
+                    Remove(certId);//退出，删除缓存中的证书标识
                 }
             }
             catch (Exception e)
