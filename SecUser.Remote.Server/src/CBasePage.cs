@@ -186,7 +186,7 @@ namespace SecUser.Remote.Server
                 strToken = CSecurity.DesDecryptString(cookieToken.Value, m_Unit.PrivateKey);
                 iClientToken = int.Parse(strToken);
                 if (m_Unit.Token >= iClientToken)
-                {//首先检查客户的TOKEN值是否合场
+                {//首先检查客户的TOKEN值是否合法
                     bool bInvalid = true;
                     if (m_Unit.Token == iClientToken && tsLastToken.TotalMilliseconds >= 0
                         && tsLastToken.TotalMilliseconds <= 1000)
@@ -276,15 +276,15 @@ namespace SecUser.Remote.Server
         /// <returns>加密后的string型字符串</returns>
         public static string DesEncryptString(string inputString, string encryptKey)
         {
-            byte[] m_key = null;
-            byte[] m_IV = { 0x17, 0x32, 0x56, 0x79, 0x82, 0xAC, 0xFD, 0xEA };
+            byte[] key = null;
+            byte[] iv = { 0x17, 0x32, 0x56, 0x79, 0x82, 0xAC, 0xFD, 0xEA };
             try
             {
-                m_key = System.Text.Encoding.UTF8.GetBytes(encryptKey.Substring(0, 8));
+                key = System.Text.Encoding.UTF8.GetBytes(encryptKey.Substring(0, 8));
                 DESCryptoServiceProvider des = new DESCryptoServiceProvider();
                 byte[] inputByteArray = Encoding.UTF8.GetBytes(inputString);
                 MemoryStream ms = new MemoryStream();
-                CryptoStream cs = new CryptoStream(ms, des.CreateEncryptor(m_key, m_IV),
+                CryptoStream cs = new CryptoStream(ms, des.CreateEncryptor(key, iv),
                     CryptoStreamMode.Write);
                 cs.Write(inputByteArray, 0, inputByteArray.Length);
                 cs.FlushFinalBlock();
@@ -303,35 +303,34 @@ namespace SecUser.Remote.Server
         /// <returns>解密后的string型字符串</returns>
         public static string DesDecryptString(string inputString, string decryptKey)
         {
-            byte[] m_key = null;
-            byte[] m_IV = { 0x17, 0x32, 0x56, 0x79, 0x82, 0xAC, 0xFD, 0xEA };
+            byte[] key = null;
+            byte[] iv = { 0x17, 0x32, 0x56, 0x79, 0x82, 0xAC, 0xFD, 0xEA };
             byte[] inputByteArray = new Byte[inputString.Length];
-            m_key = System.Text.Encoding.UTF8.GetBytes(decryptKey.Substring(0, 8));
+            key = System.Text.Encoding.UTF8.GetBytes(decryptKey.Substring(0, 8));
             DESCryptoServiceProvider des = new DESCryptoServiceProvider();
             inputByteArray = Convert.FromBase64String(inputString) ;
             MemoryStream ms = new MemoryStream();
-            CryptoStream cs = new CryptoStream(ms, des.CreateDecryptor(m_key, m_IV),
+            CryptoStream cs = new CryptoStream(ms, des.CreateDecryptor(key, iv),
                 CryptoStreamMode.Write);
             cs.Write(inputByteArray, 0, inputByteArray.Length);
             cs.FlushFinalBlock();
-            System.Text.Encoding encoding = new System.Text.UTF8Encoding();
-            return encoding.GetString(ms.ToArray());
+            return new System.Text.UTF8Encoding().GetString(ms.ToArray());
         }
 
         /// <summary>
         /// 用DES算法加密string型明文
         /// </summary>
-        /// <param name="inputString">被加密字符串</param>
+        /// <param name="input">被加密字符串</param>
         /// <returns>加密后的string型字符串</returns>
         public static string DesEncryptString(byte[] input, string encryptKey)
         {
-            byte[] m_key = null;
-            byte[] m_IV = { 0x17, 0x32, 0x56, 0x79, 0x82, 0xAC, 0xFD, 0xEA };
-            m_key = System.Text.Encoding.UTF8.GetBytes(encryptKey.Substring(0, 8));
+            byte[] key = null;
+            byte[] iv = { 0x17, 0x32, 0x56, 0x79, 0x82, 0xAC, 0xFD, 0xEA };
+            key = System.Text.Encoding.UTF8.GetBytes(encryptKey.Substring(0, 8));
             DESCryptoServiceProvider des = new DESCryptoServiceProvider();
             byte[] inputByteArray = input;
             MemoryStream ms = new MemoryStream();
-            CryptoStream cs = new CryptoStream(ms, des.CreateEncryptor(m_key, m_IV),
+            CryptoStream cs = new CryptoStream(ms, des.CreateEncryptor(key, iv),
                 CryptoStreamMode.Write);
             cs.Write(inputByteArray, 0, inputByteArray.Length);
             cs.FlushFinalBlock();
@@ -341,21 +340,20 @@ namespace SecUser.Remote.Server
         /// <summary>
         /// 用DES算法解密密文
         /// </summary>
-        /// <param name="inputString">被解密字符串</param>
+        /// <param name="input">被解密字符串</param>
         /// <returns>解密后的string型字符串</returns>
         public static byte[] DesDecryptString(byte[] input, string decryptKey)
         {
-            byte[] m_key = null;
-            byte[] m_IV = { 0x17, 0x32, 0x56, 0x79, 0x82, 0xAC, 0xFD, 0xEA };
+            byte[] key = null;
+            byte[] iv = { 0x17, 0x32, 0x56, 0x79, 0x82, 0xAC, 0xFD, 0xEA };
             byte[] inputByteArray = input;
-            m_key = System.Text.Encoding.UTF8.GetBytes(decryptKey.Substring(0, 8));
+            key = System.Text.Encoding.UTF8.GetBytes(decryptKey.Substring(0, 8));
             DESCryptoServiceProvider des = new DESCryptoServiceProvider();
             MemoryStream ms = new MemoryStream();
-            CryptoStream cs = new CryptoStream(ms, des.CreateDecryptor(m_key, m_IV),
+            CryptoStream cs = new CryptoStream(ms, des.CreateDecryptor(key, iv),
                 CryptoStreamMode.Write);
             cs.Write(inputByteArray, 0, inputByteArray.Length);
             cs.FlushFinalBlock();
-            System.Text.Encoding encoding = new System.Text.UTF8Encoding();
             return ms.ToArray();
         }
     }
