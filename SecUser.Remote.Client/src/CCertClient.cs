@@ -110,7 +110,7 @@ namespace SecUser.Remote.Client
             }
             catch (Exception e)
             {
-                OnCertErrorEvent?.Invoke((T_CertErrorCode)ushort.MaxValue, e.Message, e.StackTrace);
+                OnCertErrorEvent?.Invoke(T_CertErrorCode.Unknow, e.Message, e.StackTrace);
             }
             return false;
         }
@@ -144,7 +144,7 @@ namespace SecUser.Remote.Client
                 }
                 catch (Exception e)
                 {
-                    OnCertErrorEvent?.Invoke((T_CertErrorCode)ushort.MaxValue, e.Message, e.StackTrace);
+                    OnCertErrorEvent?.Invoke(T_CertErrorCode.Unknow, e.Message, e.StackTrace);
                 }
             }
             else
