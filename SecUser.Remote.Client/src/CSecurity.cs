@@ -84,7 +84,6 @@ namespace SecUser.Remote.Client {
 
             //对称加密器
             DESCryptoServiceProvider des = new DESCryptoServiceProvider();
-            byte[] inputByteArray = input;
             //声明内存流
             MemoryStream mStream = new MemoryStream();
 
@@ -93,7 +92,7 @@ namespace SecUser.Remote.Client {
                 des.CreateEncryptor(key, iv), CryptoStreamMode.Write);
 
             //写入加密流，由加密流写入内存流
-            cStream.Write(inputByteArray, 0, inputByteArray.Length);
+            cStream.Write(input, 0, input.Length);
                 
             //把缓冲区中的最后状态写入内存流，然后把内存流转化为Byte串，并把Byte串转成base64编码
             cStream.FlushFinalBlock();
@@ -105,7 +104,6 @@ namespace SecUser.Remote.Client {
             byte[] key = null;
             //初始化向量，需和加密时的向量一致
             byte[] iv = new byte[]{0x17, 0x32, 0x56, 0x79, 0x82, 0xAC, 0xFD, 0xEA};
-            byte[] inputByteArray = input;
             //初始化解密key
             key = System.Text.Encoding.UTF8.GetBytes(decryptKey.Substring(0,8));
 
@@ -118,11 +116,10 @@ namespace SecUser.Remote.Client {
                 des.CreateDecryptor(key, iv), CryptoStreamMode.Write);
 
             //写入解密流，由解密流写入内存流
-            cStream.Write(inputByteArray, 0, inputByteArray.Length);
+            cStream.Write(input, 0, input.Length);
                 
             //把缓冲区中的最后状态写入内存流，然后返回内存流中的解密数据
             cStream.FlushFinalBlock();
-            UTF8Encoding encoding = new UTF8Encoding();
             return mStream.ToArray();
         }
 
