@@ -125,15 +125,15 @@ namespace SecUser.Remote.Client {
 
         //生成随机对称密钥
         public static string GetRandPKey() {
-            int num = 8;
-            byte[] b = new byte[num];
-            char[] keys = new char[num];
+            int keyLength = 8;
+            byte[] randomBytes = new byte[keyLength];
+            char[] keys = new char[keyLength];
             using (RandomNumberGenerator rng = RandomNumberGenerator.Create()) {
-                rng.GetBytes(b);
+                rng.GetBytes(randomBytes);
             }
-            for(int i = 0; i < num; i++) {
+            for(int i = 0; i < keyLength; i++) {
                 //生成可显示的字符
-                keys[i] = (char)(32 + b[i] % 80);
+                keys[i] = (char)(32 + randomBytes[i] % 80);
             }
             return new string(keys);
         }
