@@ -37,12 +37,12 @@ namespace WinGeneral
         /// </summary>
         public static T_MutiResult ShowDialog(String Caption, String Text)
         {
-            using (FormMutiResultMsgBox random = new FormMutiResultMsgBox())
+            using (FormMutiResultMsgBox form = new FormMutiResultMsgBox())
             {
-                random.Text = Caption;
-                random.Info = Text;
-                random.ShowDialog();
-                return random.m_Result;
+                form.Text = Caption;
+                form.Info = Text;
+                form.ShowDialog();
+                return form.m_Result;
             }
         }
 
