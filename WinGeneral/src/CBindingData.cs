@@ -712,11 +712,11 @@ namespace WinGeneral
         {
             // The handler is static and gets its instance from sender. This works because initVar
             // makes the component its own binding source.
-            CBindingData mp = (CBindingData)sender;
-            if (mp.m_DelButton != null)
+            CBindingData bindingData = (CBindingData)sender;
+            if (bindingData.m_DelButton != null)
             {
                 // Delete stays enabled only while there is at least one row to delete.
-                mp.m_DelButton.Enabled = mp.m_BindingSource.Count > 0;
+                bindingData.m_DelButton.Enabled = bindingData.m_BindingSource.Count > 0;
             }
 
             if (e.ListChangedType != ListChangedType.ItemAdded && e.ListChangedType != ListChangedType.ItemChanged
@@ -726,23 +726,23 @@ namespace WinGeneral
             }
 
             // Indices outside the list, such as -1 on a reset, are ignored before the row lookup.
-            if (e.NewIndex >= mp.m_BindingSource.Count || e.NewIndex < 0)
+            if (e.NewIndex >= bindingData.m_BindingSource.Count || e.NewIndex < 0)
             {
                 return;
             }
 
             // On Apply, unless empty rows are allowed, a committed row is removed when it holds
             // nothing beyond its defaults.
-            if (mp.m_IsSave && !(mp.m_AllowEmptyRow) && e.ListChangedType != ListChangedType.ItemDeleted)
+            if (bindingData.m_IsSave && !(bindingData.m_AllowEmptyRow) && e.ListChangedType != ListChangedType.ItemDeleted)
             {
                 // The index is the list's, which skips deleted rows, so the row is taken from the list.
-                DataRow row = ((DataRowView)mp.m_BindingSource[e.NewIndex]).Row;
+                DataRow row = ((DataRowView)bindingData.m_BindingSource[e.NewIndex]).Row;
                 bool isEmpty = true;
                 if (row.RowState != DataRowState.Deleted)
                 {
-                    for (int j = 0; j < mp.m_Table.Columns.Count; j++)
+                    for (int j = 0; j < bindingData.m_Table.Columns.Count; j++)
                     {
-                        DataColumn column = mp.m_Table.Columns[j];
+                        DataColumn column = bindingData.m_Table.Columns[j];
                         // Columns with a default value are not counted, so a row holding only
                         // defaults is still treated as empty.
                         if (column.DefaultValue == DBNull.Value && row[j] != DBNull.Value)
@@ -754,7 +754,7 @@ namespace WinGeneral
 
                     if (isEmpty)
                     {
-                        mp.RemoveAt(e.NewIndex);
+                        bindingData.RemoveAt(e.NewIndex);
                     }
                 }
             }
@@ -769,12 +769,12 @@ namespace WinGeneral
         {
             // Keeps every bound list box selection in step with the current position. Empty list
             // boxes are skipped because an index cannot be selected in them.
-            CBindingData mp = (CBindingData)sender;
-            foreach (Control c in mp.m_Controls)
+            CBindingData bindingData = (CBindingData)sender;
+            foreach (Control c in bindingData.m_Controls)
             {
                 if (c is ListBox && ((ListBox)c).Items.Count > 0)
                 {
-                    ((ListBox)c).SelectedIndex = mp.Position;
+                    ((ListBox)c).SelectedIndex = bindingData.Position;
                 }
             }
         }
