@@ -368,7 +368,7 @@ namespace WinGeneral
                 }
 
                 ArrayList paraarr = new ArrayList();
-                bool hasKey = false;
+                bool nullKey = false;
                 for (int j = 0; j < table.Columns.Count; j++)
                 {
                     DataColumn column = table.Columns[j];
@@ -405,12 +405,12 @@ namespace WinGeneral
                         if (key.Equals(table.Columns[j].ColumnName, StringComparison.CurrentCultureIgnoreCase))
                         {
                             rowarr.Add(row);
-                            hasKey = true;
+                            nullKey = true;
                             break;
                         }
                     }
 
-                    if (hasKey)
+                    if (nullKey)
                     {
                         break;
                     }
@@ -419,7 +419,7 @@ namespace WinGeneral
                     paraarr.Add(new SqlParameter(column.ColumnName, DBNull.Value));
                 }
 
-                if (!hasKey)
+                if (!nullKey)
                 {
                     try
                     {
