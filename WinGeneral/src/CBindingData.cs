@@ -291,7 +291,6 @@ namespace WinGeneral
                 string temp = "";
                 for (int k = 0; k < table.Columns.Count; k++)
                 {
-                    DataColumn column = table.Columns[k];
                     // A null key value adds no condition to its group, because "!=" against NULL
                     // would never be true.
                     if (row[k] != DBNull.Value)
@@ -518,14 +517,12 @@ namespace WinGeneral
                 }
 
                 ArrayList removeColumns = new ArrayList();
-                string tempColulmn = "";
                 foreach (DataColumn column in table.Columns)
                 {
                     bool existed = false;
                     foreach (DataColumn column2 in ds.Tables[0].Columns)
                     {
-                        tempColulmn = column2.ColumnName;
-                        if (column.ColumnName.Equals(tempColulmn, StringComparison.CurrentCultureIgnoreCase))
+                        if (column.ColumnName.Equals(column2.ColumnName, StringComparison.CurrentCultureIgnoreCase))
                         {
                             existed = true;
                             break;
