@@ -145,7 +145,7 @@ namespace WinGeneral
             if (obj == null) return false;
             if (obj is Control)
             {
-                if ((Control)obj == this.CheckedControl)
+                if (obj == this.CheckedControl)
                 {
                     return true;
                 }
