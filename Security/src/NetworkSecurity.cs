@@ -33,8 +33,7 @@ namespace Security
                 if (!logonOk)
                 {
                     int errorCode = Marshal.GetLastWin32Error();
-                    string errMsg = String.Format("LogonUser failed with error code : {0}", errorCode);
-                    throw new ApplicationException(errMsg);
+                    throw new ApplicationException(String.Format("LogonUser failed with error code : {0}", errorCode));
                 }
 
                 // Step3. 复制logon返回的token
@@ -48,8 +47,7 @@ namespace Security
 
                 // Step4. 创建新的上下文
                 WindowsIdentity newId = new WindowsIdentity(dupeTokenHandle);
-                WindowsImpersonationContext impersonateContext = newId.Impersonate();
-                return impersonateContext;
+                return newId.Impersonate();
             }
             catch (Exception exp)
             {
