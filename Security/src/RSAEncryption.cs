@@ -87,8 +87,7 @@ namespace Security
         public static RSAParameters LoadKeyFromFile(string fileName)
         {
             string str = CFile.ReadFileToString(fileName, "utf-8");
-            RSAParameters key = RSAEncryption.MakeKeyFromString(str);
-            return key;
+            return RSAEncryption.MakeKeyFromString(str);
         }
 
 		/// <summary>

@@ -94,8 +94,7 @@ namespace Security
         /// <returns>X509Certificate2对象即证书</returns>
         public static X509Certificate2 Create(byte[] rawData)
         {
-            X509Certificate2 cert = new X509Certificate2(rawData);
-            return cert;
+            return new X509Certificate2(rawData);
         }
 
         /// <summary>
