@@ -201,7 +201,6 @@ namespace Security
             System.Diagnostics.Debug.Assert(certInfo.Subject != null);
             string appName = makecrtPath + "makecert.exe";
             string tmpCrtName = crtPath + "cer";
-            string guid = Guid.NewGuid().ToString();
             StringBuilder str = new StringBuilder();            
             str.AppendFormat("-r -n \"{0}\" -ss my -sr currentuser -sky exchange ", EscapeArgument(certInfo.Subject));
             if (certInfo.SerialNumber > 0)
@@ -284,7 +283,6 @@ namespace Security
             System.Diagnostics.Debug.Assert(certInfo.Subject != null);
             string appName = makecrtPath + "makecert.exe";
             string tmpCrtName = crtPath + "cer";
-            string guid = Guid.NewGuid().ToString();
             StringBuilder str = new StringBuilder();
             str.AppendFormat("-r -n \"{0}\" -ss my -sr currentuser -sky exchange ", EscapeArgument(certInfo.Subject));
             if (certInfo.SerialNumber > 0)
@@ -300,7 +298,6 @@ namespace Security
                 p.WaitForExit();
                 byte[] certBuf = ReadFile(tmpCrtName);
                 X509Certificate2 cert = new X509Certificate2(certBuf);
-                cert = new X509Certificate2(certBuf);
                 if (certInfo.FriendlyName != null)
                 {
                     SetFriendlyName(cert, certInfo.FriendlyName);
