@@ -27,7 +27,7 @@ namespace ISecUser {
         /// All five values come back through out parameters, so callers must declare them even when
         /// they need only one.
         /// </summary>
-        void GetUserCertInfo(string userName, int certId, out System.Security.Cryptography.RSAParameters privateKey,out string indentifier, out T_CertState certState, out bool IsAdmin);
+        void GetUserCertInfo(string userName, int certId, out System.Security.Cryptography.RSAParameters privateKey,out string identifier, out T_CertState certState, out bool isAdmin);
 
         void SetUserCertCount(int userId, int count);
         int GetUserCertCount(int userId);

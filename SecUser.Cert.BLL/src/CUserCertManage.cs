@@ -212,7 +212,7 @@ namespace SecUser.Cert.BLL
         /// </summary>
         ///<param name="userName">用户名</param>
         ///<param name="certId">证书Id</param>
-        public void GetUserCertInfo(string userName, int certId, out RSAParameters privateKey, out string indentifier, out T_CertState certState, out bool IsAdmin)
+        public void GetUserCertInfo(string userName, int certId, out RSAParameters privateKey, out string identifier, out T_CertState certState, out bool isAdmin)
         {
             Debug.Assert(CertManage != null);
             Debug.Assert(GlobalCfg != null);
@@ -245,7 +245,7 @@ namespace SecUser.Cert.BLL
             }
 
             V_UserCert vCert = items[0];
-            IsAdmin = vCert.UserType == (int)T_UserType.Admin;
+            isAdmin = vCert.UserType == (int)T_UserType.Admin;
             try
             {
                 certState = (T_CertState)vCert.CertState;
@@ -254,7 +254,7 @@ namespace SecUser.Cert.BLL
             {
                 throw new CertException(T_CertErrorCode.UnKnowCertState, string.Format("State={0}", vCert.CertState));
             }
-            indentifier = vCert.Identifier;
+            identifier = vCert.Identifier;
             try
             {
                 privateKey = RSAEncryption.MakeKeyFromString(vCert.PrivateKey);
