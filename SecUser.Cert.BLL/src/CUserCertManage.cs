@@ -428,12 +428,12 @@ namespace SecUser.Cert.BLL
                     cfg = new R_UserCfg();
                     cfg.UserId = userId;
                     cfg.FieldName = ARTIFICIAL_AUDIT;
-                    cfg.IntValue = needAudit ? (int?)1 : (int?)0;
+                    cfg.IntValue = needAudit ? 1 : 0;
                     DataRepository.R_UserCfgProvider.Insert(tm, cfg);
                 }
                 else
                 {
-                    cfg.IntValue = needAudit ? (int?)1 : (int?)0;
+                    cfg.IntValue = needAudit ? 1 : 0;
                     DataRepository.R_UserCfgProvider.Update(tm, cfg);
                 }
                 tm.Commit();
@@ -522,12 +522,12 @@ namespace SecUser.Cert.BLL
                     cfg = new R_UserCfg();
                     cfg.UserId = userId;
                     cfg.FieldName = MUST_NEED_IDENTIFER;
-                    cfg.IntValue = needIdentifer ? (int?)1 : (int?)0;
+                    cfg.IntValue = needIdentifer ? 1 : 0;
                     DataRepository.R_UserCfgProvider.Insert(tm, cfg);
                 }
                 else
                 {
-                    cfg.IntValue = needIdentifer ? (int?)1 : (int?)0;
+                    cfg.IntValue = needIdentifer ? 1 : 0;
                     DataRepository.R_UserCfgProvider.Update(tm, cfg);
                 }
                 tm.Commit();
@@ -604,12 +604,12 @@ namespace SecUser.Cert.BLL
                     cfg = new R_UserCfg();
                     cfg.UserId = userId;
                     cfg.FieldName = CAN_BACK_RESTORE_CERT;
-                    cfg.IntValue = can ? (int?)1 : (int?)0;
+                    cfg.IntValue = can ? 1 : 0;
                     DataRepository.R_UserCfgProvider.Insert(tm, cfg);
                 }
                 else
                 {
-                    cfg.IntValue = can ? (int?)1 : (int?)0;
+                    cfg.IntValue = can ? 1 : 0;
                     DataRepository.R_UserCfgProvider.Update(tm, cfg);
                 }
                 tm.Commit();
