@@ -818,8 +818,8 @@ namespace SecUser.Cert.BLL
             }
             strUserIds += ")";
 
-            ParaWhereString sqlOep = new ParaWhereString();
-            string where = sqlOep.GetWhereString(condition, parameters);
+            ParaWhereString pws = new ParaWhereString();
+            string where = pws.GetWhereString(condition, parameters);
             if (!string.IsNullOrEmpty(where))
             {
                 where = where + " and " + strUserIds;
