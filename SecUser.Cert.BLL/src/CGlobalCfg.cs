@@ -383,9 +383,8 @@ namespace SecUser.Cert.BLL
         }
 
         /// <summary>
-        /// Visit expiry, expressed in the same unit as the 1800 default, which the existing comment
-        /// calls 30 minutes, so the unit is seconds. The setter stores any value unchanged, and the
-        /// limits are applied only when reading.
+        /// Visit expiry in seconds; the default 1800 is 30 minutes. The setter stores any value
+        /// unchanged, and the limits are applied only when reading.
         /// </summary>
         public int VisitExpired
         {
