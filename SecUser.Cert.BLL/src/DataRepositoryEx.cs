@@ -53,19 +53,19 @@ namespace SecUser.Cert.BLL
             DataSet ds = SecUser.Cert.DAL.Data.DataRepository.Provider.ExecuteDataSet(CommandType.Text, sql);
             count = (int)ds.Tables[0].Rows[0]["cnt"];
 
-            int pagelen = (pageNo + 1) * pageLength;
+            int topRows = (pageNo + 1) * pageLength;
             int hitpos = pageNo * pageLength;
             if (condition=="")
             {
                 sql = string.Format("select top {0} {1} from {2} ",
-                    pagelen,
+                    topRows,
                     fields,
                     tableName);
             }
             else
             {
                 sql = string.Format("select top {0} {1} from {2} where {3} ",
-                    pagelen,
+                    topRows,
                     fields,
                     tableName,
                     realCondition);
