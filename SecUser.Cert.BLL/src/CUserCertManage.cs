@@ -212,7 +212,7 @@ namespace SecUser.Cert.BLL
         /// </summary>
         ///<param name="userName">用户名</param>
         ///<param name="certId">证书Id</param>
-        public void GetUserCertInfo(string userName, int certId, out RSAParameters privateKey, out string indentifier, out T_CertState certState, out bool IsAdmin)
+        public void GetUserCertInfo(string userName, int certId, out RSAParameters privateKey, out string identifier, out T_CertState certState, out bool isAdmin)
         {
             Debug.Assert(CertManage != null);
             Debug.Assert(GlobalCfg != null);
@@ -245,7 +245,7 @@ namespace SecUser.Cert.BLL
             }
 
             V_UserCert vCert = items[0];
-            IsAdmin = vCert.UserType == (int)T_UserType.Admin;
+            isAdmin = vCert.UserType == (int)T_UserType.Admin;
             try
             {
                 certState = (T_CertState)vCert.CertState;
@@ -254,7 +254,7 @@ namespace SecUser.Cert.BLL
             {
                 throw new CertException(T_CertErrorCode.UnKnowCertState, string.Format("State={0}", vCert.CertState));
             }
-            indentifier = vCert.Identifier;
+            identifier = vCert.Identifier;
             try
             {
                 privateKey = RSAEncryption.MakeKeyFromString(vCert.PrivateKey);
@@ -428,12 +428,12 @@ namespace SecUser.Cert.BLL
                     cfg = new R_UserCfg();
                     cfg.UserId = userId;
                     cfg.FieldName = ARTIFICIAL_AUDIT;
-                    cfg.IntValue = needAudit ? (int?)1 : (int?)0;
+                    cfg.IntValue = needAudit ? 1 : 0;
                     DataRepository.R_UserCfgProvider.Insert(tm, cfg);
                 }
                 else
                 {
-                    cfg.IntValue = needAudit ? (int?)1 : (int?)0;
+                    cfg.IntValue = needAudit ? 1 : 0;
                     DataRepository.R_UserCfgProvider.Update(tm, cfg);
                 }
                 tm.Commit();
@@ -522,12 +522,12 @@ namespace SecUser.Cert.BLL
                     cfg = new R_UserCfg();
                     cfg.UserId = userId;
                     cfg.FieldName = MUST_NEED_IDENTIFER;
-                    cfg.IntValue = needIdentifer ? (int?)1 : (int?)0;
+                    cfg.IntValue = needIdentifer ? 1 : 0;
                     DataRepository.R_UserCfgProvider.Insert(tm, cfg);
                 }
                 else
                 {
-                    cfg.IntValue = needIdentifer ? (int?)1 : (int?)0;
+                    cfg.IntValue = needIdentifer ? 1 : 0;
                     DataRepository.R_UserCfgProvider.Update(tm, cfg);
                 }
                 tm.Commit();
@@ -604,12 +604,12 @@ namespace SecUser.Cert.BLL
                     cfg = new R_UserCfg();
                     cfg.UserId = userId;
                     cfg.FieldName = CAN_BACK_RESTORE_CERT;
-                    cfg.IntValue = can ? (int?)1 : (int?)0;
+                    cfg.IntValue = can ? 1 : 0;
                     DataRepository.R_UserCfgProvider.Insert(tm, cfg);
                 }
                 else
                 {
-                    cfg.IntValue = can ? (int?)1 : (int?)0;
+                    cfg.IntValue = can ? 1 : 0;
                     DataRepository.R_UserCfgProvider.Update(tm, cfg);
                 }
                 tm.Commit();
@@ -818,8 +818,8 @@ namespace SecUser.Cert.BLL
             }
             strUserIds += ")";
 
-            ParaWhereString sqlOep = new ParaWhereString();
-            string where = sqlOep.GetWhereString(condition, parameters);
+            ParaWhereString pws = new ParaWhereString();
+            string where = pws.GetWhereString(condition, parameters);
             if (!string.IsNullOrEmpty(where))
             {
                 where = where + " and " + strUserIds;
