@@ -251,7 +251,7 @@ namespace SecUser.Cert.DAL.Data.SqlClient
 				{
 					if (reader.Read())
 					{
-						count = (int) reader.GetInt32(0);
+						count = reader.GetInt32(0);
 					}
 				}
 				this.OnDataRequested(new CommandEventArgs(commandWrapper, "Find", tmpList));
@@ -355,7 +355,7 @@ namespace SecUser.Cert.DAL.Data.SqlClient
 				{
 					if (reader.Read())
 					{
-						count = (int) reader.GetInt32(0);
+						count = reader.GetInt32(0);
 					}
 				}
 				this.OnDataRequested(new CommandEventArgs(commandWrapper, "GetPaged", tmpList));

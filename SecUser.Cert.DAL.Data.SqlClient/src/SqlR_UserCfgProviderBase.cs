@@ -163,7 +163,7 @@ namespace SecUser.Cert.DAL.Data.SqlClient
 			if (whereClause.IndexOf(" OR ") > 0)
 				_useOR = true;
 			
-			database.AddInParameter(commandWrapper, "@SearchUsingOR", System.Data.DbType.Boolean, (object) _useOR);
+			database.AddInParameter(commandWrapper, "@SearchUsingOR", System.Data.DbType.Boolean, _useOR);
 			database.AddInParameter(commandWrapper, "@UserId", System.Data.DbType.Int32, System.DBNull.Value);
 			database.AddInParameter(commandWrapper, "@FieldName", System.Data.DbType.StringFixedLength, System.DBNull.Value);
 			database.AddInParameter(commandWrapper, "@IntValue", System.Data.DbType.Int32, System.DBNull.Value);

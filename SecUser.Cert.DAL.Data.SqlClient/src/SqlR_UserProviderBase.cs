@@ -648,10 +648,10 @@ ExecuteNonQuery(db, cmd);
 					row = dataTable.NewRow();
 					// UserId is copied as the entity holds it. No generated key is read back,
 					// unlike Insert.
-					row["UserId"] = (object)entity.UserId;
-					row["UserName"] = (object)entity.UserName;
-					row["UserType"] = (object)entity.UserType;
-					row["CertCount"] = (object)entity.CertCount;
+					row["UserId"] = entity.UserId;
+					row["UserName"] = entity.UserName;
+					row["UserType"] = entity.UserType;
+					row["CertCount"] = entity.CertCount;
 					dataTable.Rows.Add(row);
 				}
 			}
