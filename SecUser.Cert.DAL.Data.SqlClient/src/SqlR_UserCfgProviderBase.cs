@@ -157,13 +157,13 @@ namespace SecUser.Cert.DAL.Data.SqlClient
 
 			commandWrapper = StoredProcedureProvider.GetCommandWrapper(database, "dbo.R_UserCfg_Find", _useStoredProcedure);
 			
-			bool _useOR = false;
+			bool searchUsingOR = false;
 			// The check needs spaces around OR and is case-sensitive, so a lower-case " or " is
 			// not seen as a connective and stays inside one part, which then fails to parse.
 			if (whereClause.IndexOf(" OR ") > 0)
-				_useOR = true;
+				searchUsingOR = true;
 			
-			database.AddInParameter(commandWrapper, "@SearchUsingOR", System.Data.DbType.Boolean, _useOR);
+			database.AddInParameter(commandWrapper, "@SearchUsingOR", System.Data.DbType.Boolean, searchUsingOR);
 			database.AddInParameter(commandWrapper, "@UserId", System.Data.DbType.Int32, System.DBNull.Value);
 			database.AddInParameter(commandWrapper, "@FieldName", System.Data.DbType.StringFixedLength, System.DBNull.Value);
 			database.AddInParameter(commandWrapper, "@IntValue", System.Data.DbType.Int32, System.DBNull.Value);
@@ -175,7 +175,7 @@ namespace SecUser.Cert.DAL.Data.SqlClient
 			whereClause = whereClause.Replace(" AND ", "|").Replace(" OR ", "|");
 			//parse query by splitting it up
 			string[] queryparts = whereClause.ToLower().Split('|');
-			char[] splitter = {'='};
+			char[] trimStartChars = {'='};
 			char[] trimmer = {'\''};
 			foreach(string query in queryparts)
 			{
@@ -186,19 +186,19 @@ namespace SecUser.Cert.DAL.Data.SqlClient
 					// Removing the column name, then leading '=' and surrounding quotes leaves the
 					// bare value, e.g. "userid = 5" gives "5"; Replace removes every occurrence of
 					// the name, including any inside the value.
-					database.SetParameterValue(commandWrapper, "@UserId", query.Replace("userid", "").Trim().TrimStart(splitter).Trim().Trim(trimmer)); 
+					database.SetParameterValue(commandWrapper, "@UserId", query.Replace("userid", "").Trim().TrimStart(trimStartChars).Trim().Trim(trimmer)); 
 				}
 				else if (query.Trim().StartsWith("fieldname ") || query.Trim().StartsWith("fieldname="))
 				{
-					database.SetParameterValue(commandWrapper, "@FieldName", query.Replace("fieldname", "").Trim().TrimStart(splitter).Trim().Trim(trimmer)); 
+					database.SetParameterValue(commandWrapper, "@FieldName", query.Replace("fieldname", "").Trim().TrimStart(trimStartChars).Trim().Trim(trimmer)); 
 				}
 				else if (query.Trim().StartsWith("intvalue ") || query.Trim().StartsWith("intvalue="))
 				{
-					database.SetParameterValue(commandWrapper, "@IntValue", query.Replace("intvalue", "").Trim().TrimStart(splitter).Trim().Trim(trimmer)); 
+					database.SetParameterValue(commandWrapper, "@IntValue", query.Replace("intvalue", "").Trim().TrimStart(trimStartChars).Trim().Trim(trimmer)); 
 				}
 				else if (query.Trim().StartsWith("strvalue ") || query.Trim().StartsWith("strvalue="))
 				{
-					database.SetParameterValue(commandWrapper, "@StrValue", query.Replace("strvalue", "").Trim().TrimStart(splitter).Trim().Trim(trimmer)); 
+					database.SetParameterValue(commandWrapper, "@StrValue", query.Replace("strvalue", "").Trim().TrimStart(trimStartChars).Trim().Trim(trimmer)); 
 				}
 				else
 				{

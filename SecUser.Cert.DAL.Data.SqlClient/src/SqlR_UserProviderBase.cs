@@ -140,11 +140,11 @@ ExecuteNonQuery(db, cmd);
 				SqlDatabase db = new SqlDatabase(_connectionString);
 			DbCommand cmd = StoredProcedureProvider.GetCommandWrapper(db, "dbo.R_User_Find", _useStoredProcedure);
 			
-            bool SearchUsingOR = false;
+            bool searchUsingOR = false;
 			// The " OR " check is case-sensitive and runs before lowercasing. A where clause with
 			// a lowercase " or " leaves @SearchUsingOR false and stays glued into one condition.
-			if ( whereClause.IndexOf(" OR ") >0) SearchUsingOR = true;
-			db.AddInParameter(cmd, "@SearchUsingOR", DbType.Boolean, SearchUsingOR);
+			if ( whereClause.IndexOf(" OR ") >0) searchUsingOR = true;
+			db.AddInParameter(cmd, "@SearchUsingOR", DbType.Boolean, searchUsingOR);
 			db.AddInParameter(cmd, "@UserId", DbType.Int32, System.DBNull.Value);
 
 			db.AddInParameter(cmd, "@UserName", DbType.StringFixedLength, System.DBNull.Value);
