@@ -142,52 +142,52 @@ namespace SecUser.Cert.DAL.Data.SqlClient
 			
 			whereClause = whereClause.Replace(" AND ", "|").Replace(" OR ", "|");
 			string[] clauses = whereClause.ToLower().Split('|');
-			string tmp;
+			string clause;
 			char[] TrimStartChar = { '=' };
 			char[] TrimChar = { '\'' };
 			for (int i=0; i<clauses.Length; i++)
 			{
-				tmp = clauses[i];
+				clause = clauses[i];
 				
-				if(tmp.Trim().StartsWith("userid ") || tmp.Trim().StartsWith("userid="))
+				if(clause.Trim().StartsWith("userid ") || clause.Trim().StartsWith("userid="))
 				{
-					database.SetParameterValue(commandWrapper, "@UserId", tmp.Replace("userid", "").Trim().TrimStart(TrimStartChar).Trim().Trim(TrimChar));
+					database.SetParameterValue(commandWrapper, "@UserId", clause.Replace("userid", "").Trim().TrimStart(TrimStartChar).Trim().Trim(TrimChar));
 					continue;
 				}
-				if(tmp.Trim().StartsWith("certid ") || tmp.Trim().StartsWith("certid="))
+				if(clause.Trim().StartsWith("certid ") || clause.Trim().StartsWith("certid="))
 				{
-					database.SetParameterValue(commandWrapper, "@CertId", tmp.Replace("certid", "").Trim().TrimStart(TrimStartChar).Trim().Trim(TrimChar));
+					database.SetParameterValue(commandWrapper, "@CertId", clause.Replace("certid", "").Trim().TrimStart(TrimStartChar).Trim().Trim(TrimChar));
 					continue;
 				}
-				if(tmp.Trim().StartsWith("certstate ") || tmp.Trim().StartsWith("certstate="))
+				if(clause.Trim().StartsWith("certstate ") || clause.Trim().StartsWith("certstate="))
 				{
-					database.SetParameterValue(commandWrapper, "@CertState", tmp.Replace("certstate", "").Trim().TrimStart(TrimStartChar).Trim().Trim(TrimChar));
+					database.SetParameterValue(commandWrapper, "@CertState", clause.Replace("certstate", "").Trim().TrimStart(TrimStartChar).Trim().Trim(TrimChar));
 					continue;
 				}
-				if(tmp.Trim().StartsWith("certdata ") || tmp.Trim().StartsWith("certdata="))
+				if(clause.Trim().StartsWith("certdata ") || clause.Trim().StartsWith("certdata="))
 				{
-					database.SetParameterValue(commandWrapper, "@CertData", tmp.Replace("certdata", "").Trim().TrimStart(TrimStartChar).Trim().Trim(TrimChar));
+					database.SetParameterValue(commandWrapper, "@CertData", clause.Replace("certdata", "").Trim().TrimStart(TrimStartChar).Trim().Trim(TrimChar));
 					continue;
 				}
-				if(tmp.Trim().StartsWith("privatekey ") || tmp.Trim().StartsWith("privatekey="))
+				if(clause.Trim().StartsWith("privatekey ") || clause.Trim().StartsWith("privatekey="))
 				{
-					database.SetParameterValue(commandWrapper, "@PrivateKey", tmp.Replace("privatekey", "").Trim().TrimStart(TrimStartChar).Trim().Trim(TrimChar));
+					database.SetParameterValue(commandWrapper, "@PrivateKey", clause.Replace("privatekey", "").Trim().TrimStart(TrimStartChar).Trim().Trim(TrimChar));
 					continue;
 				}
-				if(tmp.Trim().StartsWith("identifier ") || tmp.Trim().StartsWith("identifier="))
+				if(clause.Trim().StartsWith("identifier ") || clause.Trim().StartsWith("identifier="))
 				{
-					database.SetParameterValue(commandWrapper, "@Identifier", tmp.Replace("identifier", "").Trim().TrimStart(TrimStartChar).Trim().Trim(TrimChar));
+					database.SetParameterValue(commandWrapper, "@Identifier", clause.Replace("identifier", "").Trim().TrimStart(TrimStartChar).Trim().Trim(TrimChar));
 					continue;
 				}
-				throw new System.ArgumentException("Unable to use this part of the where clause in this version of Find: " + tmp );
+				throw new System.ArgumentException("Unable to use this part of the where clause in this version of Find: " + clause );
 			}
 			
 			IDataReader reader = null;	
-			TList<R_UserCert> tmpList = new TList<R_UserCert>();
+			TList<R_UserCert> rows = new TList<R_UserCert>();
 			
 			try
 			{
-				this.OnDataRequesting(new CommandEventArgs(commandWrapper, "Find", tmpList));
+				this.OnDataRequesting(new CommandEventArgs(commandWrapper, "Find", rows));
 				if (transactionManager != null)
 				{
 					reader = Utility.ExecuteReader(transactionManager, commandWrapper);
@@ -196,7 +196,7 @@ namespace SecUser.Cert.DAL.Data.SqlClient
 				{
 					reader = Utility.ExecuteReader(database, commandWrapper);
 				}
-				Fill(reader, tmpList, start, pageLength);
+				Fill(reader, rows, start, pageLength);
 				if (reader.NextResult())
 				{
 					if (reader.Read())
@@ -204,7 +204,7 @@ namespace SecUser.Cert.DAL.Data.SqlClient
 						count = reader.GetInt32(0);
 					}
 				}
-				this.OnDataRequested(new CommandEventArgs(commandWrapper, "Find", tmpList));
+				this.OnDataRequested(new CommandEventArgs(commandWrapper, "Find", rows));
 			}
 			finally
 			{
@@ -213,7 +213,7 @@ namespace SecUser.Cert.DAL.Data.SqlClient
 				commandWrapper = null;
 			}
 			
-			return tmpList;
+			return rows;
 		}
 	
 		///<summary>
@@ -233,10 +233,10 @@ namespace SecUser.Cert.DAL.Data.SqlClient
 			if(parameters != null) {for (int i=0; i<parameters.Count; i++) database.AddInParameter(commandWrapper, parameters[i].Name, parameters[i].DbType, parameters[i].GetValue());}
 
 			IDataReader reader = null;
-			TList<R_UserCert> tmpList = new TList<R_UserCert>();
+			TList<R_UserCert> rows = new TList<R_UserCert>();
 			try
 			{
-				this.OnDataRequesting(new CommandEventArgs(commandWrapper, "Find", tmpList));
+				this.OnDataRequesting(new CommandEventArgs(commandWrapper, "Find", rows));
 				if (transactionManager != null)
 				{
 					reader = Utility.ExecuteReader(transactionManager, commandWrapper);
@@ -245,8 +245,8 @@ namespace SecUser.Cert.DAL.Data.SqlClient
 				{
 					reader = Utility.ExecuteReader(database, commandWrapper);
 				}
-				Fill(reader, tmpList, 0, int.MaxValue);
-				count = tmpList.Count;
+				Fill(reader, rows, 0, int.MaxValue);
+				count = rows.Count;
 				if (reader.NextResult())
 				{
 					if (reader.Read())
@@ -254,7 +254,7 @@ namespace SecUser.Cert.DAL.Data.SqlClient
 						count = reader.GetInt32(0);
 					}
 				}
-				this.OnDataRequested(new CommandEventArgs(commandWrapper, "Find", tmpList));
+				this.OnDataRequested(new CommandEventArgs(commandWrapper, "Find", rows));
 			}
 			finally
 			{
@@ -263,7 +263,7 @@ namespace SecUser.Cert.DAL.Data.SqlClient
 				commandWrapper = null;
 			}
 			
-			return tmpList;
+			return rows;
 		}
 	
 		#endregion
@@ -284,10 +284,10 @@ namespace SecUser.Cert.DAL.Data.SqlClient
 			DbCommand commandWrapper = StoredProcedureProvider.GetCommandWrapper(database, "dbo.R_UserCert_Get_List", _useStoredProcedure);
 
 			IDataReader reader = null;
-			TList<R_UserCert> tmpList = new TList<R_UserCert>();
+			TList<R_UserCert> rows = new TList<R_UserCert>();
 			try
 			{
-				this.OnDataRequesting(new CommandEventArgs(commandWrapper, "GetAll", tmpList));
+				this.OnDataRequesting(new CommandEventArgs(commandWrapper, "GetAll", rows));
 				if (transactionManager != null)
 				{
 					reader = Utility.ExecuteReader(transactionManager, commandWrapper);
@@ -296,7 +296,7 @@ namespace SecUser.Cert.DAL.Data.SqlClient
 				{
 					reader = Utility.ExecuteReader(database, commandWrapper);
 				}
-				Fill(reader, tmpList, start, pageLength);
+				Fill(reader, rows, start, pageLength);
 				count = -1;
 				if (reader.NextResult())
 				{
@@ -305,7 +305,7 @@ namespace SecUser.Cert.DAL.Data.SqlClient
 						count = reader.GetInt32(0);
 					}
 				}
-				this.OnDataRequested(new CommandEventArgs(commandWrapper, "GetAll", tmpList));
+				this.OnDataRequested(new CommandEventArgs(commandWrapper, "GetAll", rows));
 			}
 			finally
 			{
@@ -313,7 +313,7 @@ namespace SecUser.Cert.DAL.Data.SqlClient
 					reader.Close();
 				commandWrapper = null;
 			}
-			return tmpList;
+			return rows;
 		}
 				
 		///<summary>
@@ -337,10 +337,10 @@ namespace SecUser.Cert.DAL.Data.SqlClient
 			database.AddInParameter(commandWrapper, "@PageSize", DbType.Int32, pageLength);
 
 			IDataReader reader = null;
-			TList<R_UserCert> tmpList = new TList<R_UserCert>();
+			TList<R_UserCert> rows = new TList<R_UserCert>();
 			try
 			{
-				this.OnDataRequesting(new CommandEventArgs(commandWrapper, "GetPaged", tmpList));
+				this.OnDataRequesting(new CommandEventArgs(commandWrapper, "GetPaged", rows));
 				if (transactionManager != null)
 				{
 					reader = Utility.ExecuteReader(transactionManager, commandWrapper);
@@ -349,8 +349,8 @@ namespace SecUser.Cert.DAL.Data.SqlClient
 				{
 					reader = Utility.ExecuteReader(database, commandWrapper);
 				}
-				Fill(reader, tmpList, 0, int.MaxValue);
-				count = tmpList.Count;
+				Fill(reader, rows, 0, int.MaxValue);
+				count = rows.Count;
 				if (reader.NextResult())
 				{
 					if (reader.Read())
@@ -358,7 +358,7 @@ namespace SecUser.Cert.DAL.Data.SqlClient
 						count = reader.GetInt32(0);
 					}
 				}
-				this.OnDataRequested(new CommandEventArgs(commandWrapper, "GetPaged", tmpList));
+				this.OnDataRequested(new CommandEventArgs(commandWrapper, "GetPaged", rows));
 			}
 			catch(Exception)
 			{
@@ -371,7 +371,7 @@ namespace SecUser.Cert.DAL.Data.SqlClient
 					reader.Close();
 				commandWrapper = null;
 			}
-			return tmpList;
+			return rows;
 		}
 		
 		///<summary>
@@ -390,10 +390,10 @@ namespace SecUser.Cert.DAL.Data.SqlClient
 			database.AddInParameter(commandWrapper, "@CertId", DbType.Int32, certId);
 
 			IDataReader reader = null;
-			TList<R_UserCert> tmpList = new TList<R_UserCert>();
+			TList<R_UserCert> rows = new TList<R_UserCert>();
 			try
 			{
-				this.OnDataRequesting(new CommandEventArgs(commandWrapper, "GetByCertId", tmpList));
+				this.OnDataRequesting(new CommandEventArgs(commandWrapper, "GetByCertId", rows));
 				if (transactionManager != null)
 				{
 					reader = Utility.ExecuteReader(transactionManager, commandWrapper);
@@ -402,7 +402,7 @@ namespace SecUser.Cert.DAL.Data.SqlClient
 				{
 					reader = Utility.ExecuteReader(database, commandWrapper);
 				}
-				Fill(reader, tmpList, start, pageLength);
+				Fill(reader, rows, start, pageLength);
 				count = -1;
 				if (reader.NextResult())
 				{
@@ -411,7 +411,7 @@ namespace SecUser.Cert.DAL.Data.SqlClient
 						count = reader.GetInt32(0);
 					}
 				}
-				this.OnDataRequested(new CommandEventArgs(commandWrapper, "GetByCertId", tmpList));
+				this.OnDataRequested(new CommandEventArgs(commandWrapper, "GetByCertId", rows));
 			}
 			finally
 			{
@@ -420,11 +420,11 @@ namespace SecUser.Cert.DAL.Data.SqlClient
 				commandWrapper = null;
 			}
 
-			if (tmpList.Count == 1)
+			if (rows.Count == 1)
 			{
-				return tmpList[0];
+				return rows[0];
 			}
-			else if (tmpList.Count == 0)
+			else if (rows.Count == 0)
 			{
 				return null;
 			}
@@ -451,10 +451,10 @@ namespace SecUser.Cert.DAL.Data.SqlClient
 			database.AddInParameter(commandWrapper, "@UserId", DbType.Int32, userId);
 
 			IDataReader reader = null;
-			TList<R_UserCert> tmpList = new TList<R_UserCert>();
+			TList<R_UserCert> rows = new TList<R_UserCert>();
 			try
 			{
-				this.OnDataRequesting(new CommandEventArgs(commandWrapper, "GetByUserId", tmpList));
+				this.OnDataRequesting(new CommandEventArgs(commandWrapper, "GetByUserId", rows));
 				if (transactionManager != null)
 				{
 					reader = Utility.ExecuteReader(transactionManager, commandWrapper);
@@ -463,7 +463,7 @@ namespace SecUser.Cert.DAL.Data.SqlClient
 				{
 					reader = Utility.ExecuteReader(database, commandWrapper);
 				}
-				Fill(reader, tmpList, start, pageLength);
+				Fill(reader, rows, start, pageLength);
 				count = -1;
 				if (reader.NextResult())
 				{
@@ -472,7 +472,7 @@ namespace SecUser.Cert.DAL.Data.SqlClient
 						count = reader.GetInt32(0);
 					}
 				}
-				this.OnDataRequested(new CommandEventArgs(commandWrapper, "GetByUserId", tmpList));
+				this.OnDataRequested(new CommandEventArgs(commandWrapper, "GetByUserId", rows));
 			}
 			finally
 			{
@@ -480,7 +480,7 @@ namespace SecUser.Cert.DAL.Data.SqlClient
 					reader.Close();
 				commandWrapper = null;
 			}
-			return tmpList;
+			return rows;
 		}
 		#endregion
 		
