@@ -95,8 +95,7 @@ namespace SecUser.Cert.DAL.Data.SqlClient
 			
 			if (DataRepository.Provider.EnableEntityTracking)
 			{
-				string key = EntityLocator.ConstructKeyFromPkItems(typeof(R_UserCert), certId);
-				EntityManager.StopTracking(key);
+				EntityManager.StopTracking(EntityLocator.ConstructKeyFromPkItems(typeof(R_UserCert), certId));
 			}
 			this.OnDataRequested(new CommandEventArgs(commandWrapper, "Delete"));
 			if (results == 0)

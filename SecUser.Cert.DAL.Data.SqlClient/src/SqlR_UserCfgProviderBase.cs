@@ -110,8 +110,7 @@ namespace SecUser.Cert.DAL.Data.SqlClient
 			// reads from the database.
 			if (DataRepository.Provider.EnableEntityTracking)
 			{
-				string cacheEntityName = EntityLocator.ConstructKeyFromPkItems(typeof(R_UserCfg), userId, fieldName);
-				EntityManager.StopTracking(cacheEntityName);
+				EntityManager.StopTracking(EntityLocator.ConstructKeyFromPkItems(typeof(R_UserCfg), userId, fieldName));
 			}
 
 				OnDataRequested(new CommandEventArgs(commandWrapper, "Delete"));

@@ -101,8 +101,7 @@ ExecuteNonQuery(db, cmd);
 			// row was affected.
 			if ( DataRepository.Provider.EnableEntityTracking )
 			{
-				string entityKeyUserId = EntityLocator.ConstructKeyFromPkItems(typeof(R_User), userId);
-				EntityManager.StopTracking(entityKeyUserId);
+				EntityManager.StopTracking(EntityLocator.ConstructKeyFromPkItems(typeof(R_User), userId));
 			}
 			
 			OnDataRequested(new CommandEventArgs(cmd, "Delete"));
