@@ -101,8 +101,7 @@ ExecuteNonQuery(db, cmd);
 			// row was affected.
 			if ( DataRepository.Provider.EnableEntityTracking )
 			{
-				string entityKeyUserId = EntityLocator.ConstructKeyFromPkItems(typeof(R_User), userId);
-				EntityManager.StopTracking(entityKeyUserId);
+				EntityManager.StopTracking(EntityLocator.ConstructKeyFromPkItems(typeof(R_User), userId));
 			}
 			
 			OnDataRequested(new CommandEventArgs(cmd, "Delete"));
@@ -140,11 +139,11 @@ ExecuteNonQuery(db, cmd);
 				SqlDatabase db = new SqlDatabase(_connectionString);
 			DbCommand cmd = StoredProcedureProvider.GetCommandWrapper(db, "dbo.R_User_Find", _useStoredProcedure);
 			
-            bool SearchUsingOR = false;
+            bool searchUsingOR = false;
 			// The " OR " check is case-sensitive and runs before lowercasing. A where clause with
 			// a lowercase " or " leaves @SearchUsingOR false and stays glued into one condition.
-			if ( whereClause.IndexOf(" OR ") >0) SearchUsingOR = true;
-			db.AddInParameter(cmd, "@SearchUsingOR", DbType.Boolean, SearchUsingOR);
+			if ( whereClause.IndexOf(" OR ") >0) searchUsingOR = true;
+			db.AddInParameter(cmd, "@SearchUsingOR", DbType.Boolean, searchUsingOR);
 			db.AddInParameter(cmd, "@UserId", DbType.Int32, System.DBNull.Value);
 
 			db.AddInParameter(cmd, "@UserName", DbType.StringFixedLength, System.DBNull.Value);
@@ -648,10 +647,10 @@ ExecuteNonQuery(db, cmd);
 					row = dataTable.NewRow();
 					// UserId is copied as the entity holds it. No generated key is read back,
 					// unlike Insert.
-					row["UserId"] = (object)entity.UserId;
-					row["UserName"] = (object)entity.UserName;
-					row["UserType"] = (object)entity.UserType;
-					row["CertCount"] = (object)entity.CertCount;
+					row["UserId"] = entity.UserId;
+					row["UserName"] = entity.UserName;
+					row["UserType"] = entity.UserType;
+					row["CertCount"] = entity.CertCount;
 					dataTable.Rows.Add(row);
 				}
 			}
