@@ -328,11 +328,10 @@ namespace SecUser.Remote.Server
             byte[] iv = { 0x17, 0x32, 0x56, 0x79, 0x82, 0xAC, 0xFD, 0xEA };
             key = System.Text.Encoding.UTF8.GetBytes(encryptKey.Substring(0, 8));
             DESCryptoServiceProvider des = new DESCryptoServiceProvider();
-            byte[] inputByteArray = input;
             MemoryStream ms = new MemoryStream();
             CryptoStream cs = new CryptoStream(ms, des.CreateEncryptor(key, iv),
                 CryptoStreamMode.Write);
-            cs.Write(inputByteArray, 0, inputByteArray.Length);
+            cs.Write(input, 0, input.Length);
             cs.FlushFinalBlock();
             return Convert.ToBase64String(ms.ToArray());
         }
@@ -346,13 +345,12 @@ namespace SecUser.Remote.Server
         {
             byte[] key = null;
             byte[] iv = { 0x17, 0x32, 0x56, 0x79, 0x82, 0xAC, 0xFD, 0xEA };
-            byte[] inputByteArray = input;
             key = System.Text.Encoding.UTF8.GetBytes(decryptKey.Substring(0, 8));
             DESCryptoServiceProvider des = new DESCryptoServiceProvider();
             MemoryStream ms = new MemoryStream();
             CryptoStream cs = new CryptoStream(ms, des.CreateDecryptor(key, iv),
                 CryptoStreamMode.Write);
-            cs.Write(inputByteArray, 0, inputByteArray.Length);
+            cs.Write(input, 0, input.Length);
             cs.FlushFinalBlock();
             return ms.ToArray();
         }
