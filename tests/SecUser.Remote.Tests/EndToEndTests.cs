@@ -11,7 +11,7 @@ using SecUser.Remote.Client;
 using SecUser.Remote.Entities;
 using Xunit;
 
-// J1-J9 and J20: CCertClient against the server, started by the xsp4 stand-in on loopback from a
+// CCertClient against the server, started by the xsp4 stand-in on loopback from a
 // copy of SecUser.Remote.Web with a new database.
 public class EndToEndTests : IDisposable
 {
